@@ -1,0 +1,23 @@
+namespace LEDM
+{
+    using System.Xml.Serialization;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.hp.com/imaging/escl/2011/05/03")]
+    public class AdfType
+    {
+        
+        public InputSourceCapsType AdfSimplexInputCaps;
+        
+        public InputSourceCapsType AdfDuplexInputCaps;
+        
+        [System.Xml.Serialization.XmlElementAttribute(DataType="positiveInteger")]
+        public string FeederCapacity;
+        
+        public JustificationType Justification;
+        
+        [System.Xml.Serialization.XmlArrayItemAttribute("AdfOption", IsNullable=false)]
+        public string[] AdfOptions;
+    }
+}

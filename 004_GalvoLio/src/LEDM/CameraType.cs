@@ -1,0 +1,12 @@
+namespace LEDM
+{
+    using System.Xml.Serialization;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.hp.com/imaging/escl/2011/05/03")]
+    public class CameraType
+    {
+        public InputSourceCapsType CameraInputCaps;
+    }
+}

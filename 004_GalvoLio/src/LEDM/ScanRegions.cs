@@ -1,0 +1,21 @@
+namespace LEDM
+{
+    using System.Xml.Serialization;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.pwg.org/schemas/2010/12/sm")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.pwg.org/schemas/2010/12/sm", IsNullable=false)]
+    public class ScanRegions
+    {
+        
+        [System.Xml.Serialization.XmlElementAttribute("ScanRegion")]
+        public ContentRegionType[] ScanRegion;
+        
+        [System.Xml.Serialization.XmlAttributeAttribute(Form= System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public bool MustHonor;
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool MustHonorSpecified;
+    }
+}

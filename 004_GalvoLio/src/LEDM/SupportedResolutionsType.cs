@@ -1,0 +1,14 @@
+namespace LEDM
+{
+    using System.Xml.Serialization;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.hp.com/imaging/escl/2011/05/03")]
+    public class SupportedResolutionsType
+    {
+        [System.Xml.Serialization.XmlElementAttribute("DiscreteResolutions", typeof(SupportedResolutionsTypeDiscreteResolutions))]
+        [System.Xml.Serialization.XmlElementAttribute("ResolutionRange", typeof(SupportedResolutionsTypeResolutionRange))]
+        public object Item;
+    }
+}

@@ -1,0 +1,15 @@
+namespace LEDM
+{
+    using System.Xml.Serialization;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://schemas.hp.com/imaging/escl/2011/05/03")]
+    public class SupportedResolutionsTypeResolutionRange
+    {
+        
+        public RangeAndStepOfIntType XResolutionRange;
+        
+        public RangeAndStepOfIntType YResolutionRange;
+    }
+}

@@ -1,0 +1,22 @@
+namespace LEDM {
+    using System.Xml.Serialization;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(TypeName="Supported802.11Variants", Namespace="http://www.hp.com/schemas/imaging/con/wifi/2009/06/26")]
+    [System.Xml.Serialization.XmlRootAttribute("EssProtocol", Namespace="http://www.hp.com/schemas/imaging/con/wifi/2009/06/26", IsNullable=false)]
+    public class Supported80211Variants {
+        
+        [System.Xml.Serialization.XmlElementAttribute("IEEE802.11Variant")]
+        public IEEE80211Variants[] IEEE80211Variant;
+    }
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.hp.com/schemas/imaging/con/wifi/2009/06/26")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.hp.com/schemas/imaging/con/wifi/2009/06/26", IsNullable=false)]
+    public class WirelessStatistics {
+        
+        public int DownlinkCount;
+    }
+}
