@@ -34,6 +34,11 @@ namespace APIHelper
             return new HttpWebRequestImpl(url);
         }
 
+        public override IHttpWebRequest CreateRequest(string location, string baseUrl)
+        {
+            return new HttpWebRequestImpl(new Uri(new Uri(baseUrl), location).ToString());
+        }
+
         public override IMessageDialog CreateMessageDialog()
         {
             return new MessageDialogImpl();

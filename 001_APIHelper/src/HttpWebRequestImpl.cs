@@ -185,5 +185,20 @@ namespace APIHelper
         public override bool SupportsCookieContainer {
             get { return backingfield.SupportsCookieContainer; }
         }
+
+        public override bool KeepAlive {
+            get { return backingfield.KeepAlive; }
+            set { backingfield.KeepAlive = value; }
+        }
+
+        public override string UserAgent {
+            get { return backingfield.UserAgent; }
+            set { backingfield.UserAgent = value; }
+        }
+
+        public override int Timeout {
+            get { return backingfield.Timeout; }
+            set { backingfield.Timeout = value; }
+        }
     }
 }

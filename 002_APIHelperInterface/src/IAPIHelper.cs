@@ -46,6 +46,9 @@ namespace APIHelperInterface
 
 		public abstract IHttpWebRequest CreateHttpWebRequest(string location);
 
+		/// <summary>A request for location, taken relative to baseUrl unless it is absolute.</summary>
+		public abstract IHttpWebRequest CreateRequest(string location, string baseUrl);
+
 		public abstract Task RunAsync(System.Action a);
 	}
 }

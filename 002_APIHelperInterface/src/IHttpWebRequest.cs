@@ -21,6 +21,9 @@ namespace APIHelperInterface
 		public abstract Uri RequestUri { get; }
 		public abstract bool SupportsCookieContainer { get; }
 		public abstract bool UseDefaultCredentials { get; set; }
+		public abstract bool KeepAlive { get; set; }
+		public abstract string UserAgent { get; set; }
+		public abstract int Timeout { get; set; }
 
 		public abstract void Abort();
 		public abstract IAsyncResult BeginGetRequestStream(AsyncCallback callback, object state);

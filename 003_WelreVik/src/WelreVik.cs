@@ -11,6 +11,14 @@ using Windows.Storage.Streams;
 namespace WelreVik
 {
     /// <summary>
+    /// The level of a message written with Logging.LogMessage.
+    /// </summary>
+    public enum LogLevels
+    {
+        PROBLEM
+    }
+
+    /// <summary>
     /// Helper that round-trips a data contract type through the XML bytes produced by
     /// DataContractSerializer.
     /// </summary>
@@ -401,6 +409,14 @@ namespace WelreVik
                 }
                 WriteLine();
             }
+        }
+
+        /// <summary>
+        /// Writes a message of this scope with its level, as "PROBLEM: message".
+        /// </summary>
+        public void LogMessage(String message, LogLevels level)
+        {
+            Write("{0}: {1}", level, message);
         }
 
         public void Dispose()

@@ -87,7 +87,7 @@ namespace GalvoLio
         {
             using (Logging log = new Logging(this, "OnFileOpenPickerActivated"))
             {
-                ApplicationState appState = _appstate ?? new ApplicationState(apiHelper, null, new DiscoveryServerFactory(apiHelper), strLoader, false);
+                ApplicationState appState = _appstate ?? new ApplicationState(apiHelper, null, new DiscoveryServerFactory(apiHelper), strLoader, false, true);
                 FilePickerPage filePickerPage = new FilePickerPage(appState);
                 filePickerPage.Activate(args);
             }
@@ -139,7 +139,7 @@ namespace GalvoLio
                 DiscoveredDevice device = await discoveryServer.SearchByAddress(ipAddr, 5000);
                 if (device != null)
                 {
-                    _appstate.CurrentDevice = device;
+                    _appstate.DeviceInfo.CurrentDevice = device;
                 }
                 else
                 {

@@ -1,4 +1,4 @@
-using GalvoLio.Data;
+using Data = GalvoLio.DataModel;
 using GalvoLio.DataModel;
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ using Windows.UI.Core;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Controls.Primitives;
-using Windows.UI.Xaml.Documents;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 

@@ -21,6 +21,8 @@ namespace ScannerDevice
         public bool FeederLoaded = true;
         public int FeederPages = 2;
         public string Uuid = "urn:uuid:" + Guid.NewGuid();
+        /// <summary>The discovery reply's types also mark a computer (pub:Computer).</summary>
+        public bool Computer = false;
     }
 
     /// <summary>One protocol side of the device: answers the HTTP requests it knows.</summary>
@@ -43,6 +45,10 @@ namespace ScannerDevice
         public Device(Options options)
         {
             Options = options;
+            Services.Add(new Discovery(this));
+            if (options.WSScan) Services.Add(new WsScan(options));
+            if (options.Ledm) Services.Add(new LedmService(options));
+            if (options.Name.ToLower().Contains("laserjet")) Services.Add(new LjSoap(options));
         }
 
         public string HttpAddress => "127.0.0.1:" + Options.HttpPort;

@@ -7,7 +7,7 @@ namespace ScannerDevice
     public static class Program
     {
         /// <summary>Switches: --port N, --name TEXT, --no-wsscan, --no-ledm, --feeder-empty,
-        /// --pages N.</summary>
+        /// --pages N, --uuid URN, --computer.</summary>
         public static Options Parse(string[] args)
         {
             var o = new Options();
@@ -21,6 +21,8 @@ namespace ScannerDevice
                     case "--no-ledm": o.Ledm = false; break;
                     case "--feeder-empty": o.FeederLoaded = false; break;
                     case "--pages": o.FeederPages = int.Parse(args[++i]); break;
+                    case "--uuid": o.Uuid = args[++i]; break;
+                    case "--computer": o.Computer = true; break;
                     default: throw new ArgumentException("unknown switch " + args[i]);
                 }
             }

@@ -362,7 +362,7 @@ namespace GalvoLio
                         response = (await LEDMRequest("POST", "ledm:hpLedmScanJobManifest", "ScanJob", "/Scan/Jobs", _finalRESTSettings, typeof(LEDM.ScanSettings), apiHelper_.StandardTimeout));
                         using (response)
                         {
-                            if(response.StatusCode != 201)  // check for HttpStatusCodes.Created
+                            if(response.StatusCode != System.Net.HttpStatusCode.Created)
                             {
                                 return ScanStatus.ScanCommunicationFailed;
                             }
@@ -505,11 +505,12 @@ namespace GalvoLio
                         _cancelflag = true;
                     }
                     int totalLines = Convert.ToInt32(scanJob.PostScanPage.TotalLines);
-                    // Header patching and rotation run only for flatbed scans that produced lines
-                    // and were not cancelled.
-                    if (totalLines > 0 && _settings.Source == InputSource.Flatbed && !_cancelflag)
+                    // Header patching (flatbed scans only) and rotation run for scans that
+                    // produced lines and were not cancelled.
+                    if (totalLines > 0 && !_cancelflag)
                     {
-                        await ImageTools.PatchJpegHeader(outputFile);
+                        if (_settings.Source == InputSource.Flatbed)
+                            await ImageTools.PatchJpegHeader(outputFile);
                         // Even-numbered pages (2, 4, ...) are turned 180 degrees when
                         // duplexMechanical is chosen.
                         if (_settings.AdfMode == AdfDuplexType.duplexMechanical && pageCount % 2 == 0)
@@ -628,7 +629,7 @@ namespace GalvoLio
                 {
                     int minX = Convert.ToInt32(_ledmScanCaps.Adf.InputSourceCaps.MinWidth);
                     int minY = Convert.ToInt32(_ledmScanCaps.Adf.InputSourceCaps.MinHeight);
-                    _scanCaps.duplexSupport = (_ledmScanCaps.Adf.AdfOptions.Contains(LEDM.AdfOption.Duplex) ? AdfDuplexType.duplexMechanical : AdfDuplexType.duplexNone);
+                    _scanCaps.duplexSupport = (_ledmScanCaps.Adf.AdfOptions.Contains(LEDM.AdfOption.Duplex) ? AdfDuplexType.duplexMechanical : AdfDuplexType.simplex);
                     if (_scanCaps.duplexSupport == AdfDuplexType.duplexMechanical)
                     {
                         int maxX = Convert.ToInt32(_ledmScanCaps.Adf.AdfDuplexer.AdfDuplexMaxWidth);

@@ -167,14 +167,14 @@ namespace GalvoLio
                 // the flatbed and the feeder reports paper loaded. Otherwise the flatbed stays
                 // selected.
                 if (!caps.hasFlatbed
-                    || (currentSettings.Source != ScanSource.Flatbed
+                    || (currentSettings.Source != ScanSource.Glass
                         && await _scan.IsAdfLoaded()))
                 {
                     device.Source = InputSource.Adf;
                     // Duplex is kept only if the device reports mechanical or eDuplex support; any
                     // other value falls back to simplex. Without a duplex request, AdfMode keeps
                     // its default.
-                    if (currentSettings.AdfOption == ScanAdf.Duplex)
+                    if (currentSettings.AdfOption == ScanAdfOption.Duplex)
                     {
                         switch (caps.duplexSupport)
                         {
@@ -244,7 +244,9 @@ namespace GalvoLio
                         break;
                 }
                 device.Format = DataFormat.JPG;             // Always JPG
-                device.Content = (scanPreset == ScanPreset.Document) ? ContentType.Text : ContentType.Image;
+                device.Compression = currentSettings.Compression == ScanCompression.Low ? CompressionAmount.Low
+                    : currentSettings.Compression == ScanCompression.High ? CompressionAmount.High : CompressionAmount.Medium;
+                device.Content = (scanPreset == ScanPreset.Document) ? ContentType.Document : ContentType.Photo;
                 if (currentSettings.DataType == ScanDataType.Color)
                 {
                     device.ColorGray = DataType.Color;

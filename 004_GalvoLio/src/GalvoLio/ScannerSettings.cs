@@ -1,8 +1,8 @@
 namespace GalvoLio
 {
-    public class ScannerSettings
+    public class ScannerParameters
     {
-        public ScannerSettings()
+        public ScannerParameters()
         {
             Res r;
             r.x = 200;
@@ -19,7 +19,7 @@ namespace GalvoLio
             ColorGray = DataType.Color;
             Source = InputSource.Flatbed;
             AdfMode = AdfDuplexType.simplex;
-            Compression = CompressionQuality.Medium;
+            Compression = CompressionAmount.Medium;
             Content = ContentType.Photo;
             Contrast = 0;
             Brightness = 0;
@@ -33,7 +33,7 @@ namespace GalvoLio
         public DataType ColorGray { get; set; }
         public InputSource Source { get; set; }
         public AdfDuplexType AdfMode { get; set; }
-        public CompressionQuality Compression { get; set; }
+        public CompressionAmount Compression { get; set; }
         public ContentType Content { get; set; }
         public int Contrast { get; set; }
         public int Brightness { get; set; }

@@ -40,7 +40,7 @@ namespace GalvoLio
                 if (_cancelflag) return ScanStatus.Canceled;
                 // pageCount is 1-based, so on a duplex ADF run the even-numbered pages are the
                 // back sides; eDuplex is excluded from rotation further down.
-                bool duplexEven = (scansettings_.Source == ScanSource.Adf && scansettings_.AdfMode != AdfDuplexType.simplex &&
+                bool duplexEven = (scansettings_.Source == InputSource.Adf && scansettings_.AdfMode != AdfDuplexType.simplex &&
                             (pageCount % 2 == 0));
                 var status = ScanStatus.ScanUnreachable;
 
@@ -77,7 +77,7 @@ namespace GalvoLio
                         //Rotate back side of duplexed images
                         if (duplexEven && scansettings_.AdfMode != AdfDuplexType.eDuplex) await ImageTools.RotateToFile(outFile, 180);
                         status = ScanStatus.OK;
-                        if (scansettings_.Source == ScanSource.Adf)
+                        if (scansettings_.Source == InputSource.Adf)
                         {
                             // With the feeder empty, one more RetrieveImage call is made and its
                             // result is ignored, so the status stays OK.

@@ -184,7 +184,7 @@ namespace GalvoLio
                     _imageScanner.FlatbedConfiguration.SelectedScanRegion = rect;
                 }
 
-                if ((_imageScanner.IsScanSourceSupported(ImageScannerScanSource.Feeder) == true) && (settings.Source == ScanSource.ADF))
+                if ((_imageScanner.IsScanSourceSupported(ImageScannerScanSource.Feeder) == true) && (settings.Source == InputSource.Adf))
                 {
                     _imageScanner.FeederConfiguration.ColorMode = settings.ColorGray == 0 ? ImageScannerColorMode.Color : ImageScannerColorMode.Grayscale;
 
@@ -302,7 +302,7 @@ namespace GalvoLio
                 {
                     bool isFeederAvailable = _imageScanner.IsScanSourceSupported(ImageScannerScanSource.Feeder);
                     bool isFlatbedAvailable = _imageScanner.IsScanSourceSupported(ImageScannerScanSource.Flatbed);
-                    if ((_settings.Source == ScanSource.ADF) && isFeederAvailable)
+                    if ((_settings.Source == InputSource.Adf) && isFeederAvailable)
                     {
                         // Zero lets the feeder run until the tray is empty rather than stopping
                         // after a set number of pages.
@@ -456,7 +456,7 @@ namespace GalvoLio
                     if (files[lp].FileType == ".bmp")
                     {
                         var status = await ImageTools.ConvertToJpeg(files[lp], tempFile, _settings.Compression);
-                        if (status != ImageTools.ImageConvertStatus.OK)
+                        if (status != ImageTools.ImageConvertStatus.Success)
                         {
                             await tempFile.DeleteAsync();
                             await files[lp].DeleteAsync();

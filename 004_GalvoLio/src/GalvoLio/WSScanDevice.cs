@@ -141,7 +141,7 @@ namespace GalvoLio
 
                                     if (colorValue.Value == ColorWKVType.Grayscale8)
                                     {
-                                        scannerCaps.dataTypes.Add(DataType.Color);
+                                        scannerCaps.dataTypes.Add(DataType.Gray);
                                     }
                                 }
                             }
@@ -198,7 +198,7 @@ namespace GalvoLio
 
                                     if (colorValue.Value == ColorWKVType.Grayscale8)
                                     {
-                                        scannerCaps.dataTypes.Add(DataType.Color);
+                                        scannerCaps.dataTypes.Add(DataType.Gray);
                                     }
                                 }
                             }
@@ -614,7 +614,7 @@ namespace GalvoLio
                             string boundaryString = contentTypeString.Substring(contentTypeString.IndexOf("boundary"));
                             string[] boundarySplitString = boundaryString.Split(string.Format("\"").ToCharArray());
 
-                            if (boundarySplitString.Count() > 0)
+                            if (boundarySplitString.Count() > 1)
                             {
                                 byte[] header = Encoding.UTF8.GetBytes("--" + boundarySplitString[1].Trim(string.Format("\"").ToCharArray()));
                                 byte[] data = new byte[1024];
@@ -1084,7 +1084,7 @@ namespace GalvoLio
                 // The deepest match is not sought: the list below is checked in order, and the
                 // first supported mode wins. When nothing matches, the first listed mode is used
                 // and the result is InvalidParameter, though the ticket is still built.
-                if (settings.ColorGray == ColorOption.Color)
+                if (settings.ColorGray == DataType.Color)
                 {
                     if (supportedColors.Contains(WdpScan.ColorWKVType.RGB24))
                     {

@@ -1,7 +1,6 @@
 // AppPreferences.cs
 
 using System;
-using GalvoLio.Logging;
 using GalvoLio.Utils;
 using System.Runtime.CompilerServices;
 

@@ -111,7 +111,7 @@ namespace GalvoLio.DataModel
                 if (file != null)
                 {
                     // The fourth argument is always 0 on restore; that value is not persisted.
-                    var item = new ScannedItem(file, iscolor ? DataType.Color : DataType.Mono, hgt, 0, guid, dpi, pixWidth, pixHeight);
+                    var item = new ScannedItem(file, iscolor ? DataType.Color : DataType.Gray, hgt, 0, guid, dpi, pixWidth, pixHeight);
                     ScannedItems.Add(item);
                     if (current)
                         CurrentItem = item;

@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using Windows.Storage;
 using GalvoLio.Utils;
 using GalvoLio.WSDiscovery;
-using Windows.Storage.Search;
 using Windows.Devices.Enumeration;
 using Windows.Storage.AccessCache;
 using Windows.Storage.Streams;
@@ -81,7 +80,7 @@ namespace GalvoLio.DataModel
                         if (roamingSettings.Values.ContainsKey("CurrentDevice"))
                         {
                             byte[] bytes = (byte[])roamingSettings.Values["CurrentDevice"];
-                            DiscoveredDeviceList list = DataSerializer<DiscoveredDeviceList>.Deserialize(bytes);
+                            DiscoveredDeviceList list = Utils.DataSerializer<DiscoveredDeviceList>.Deserialize(bytes);
                             // The saved value is a one-item list, so the chosen device is always
                             // at index 0. A missing, empty or unreadable entry throws and is
                             // swallowed, and the property then stays null.
@@ -112,7 +111,7 @@ namespace GalvoLio.DataModel
                     // The chosen device is wrapped in a one-item list so it is saved in the same
                     // format as the recent list. A null device is saved as a list holding null.
                     DiscoveredDeviceList list = new DiscoveredDeviceList { Items = new DiscoveredDevice[1] { _currentDevice } };
-                    roamingSettings.Values["CurrentDevice"] = DataSerializer<DiscoveredDeviceList>.Serialize(list);
+                    roamingSettings.Values["CurrentDevice"] = Utils.DataSerializer<DiscoveredDeviceList>.Serialize(list);
 
                 }
                 catch { }
@@ -133,7 +132,7 @@ namespace GalvoLio.DataModel
                         {
                             byte[] bytes = (byte[])roamingSettings.Values["MRUDevices"];
 
-                            _mruDevices = DataSerializer<DiscoveredDeviceList>.Deserialize(bytes);
+                            _mruDevices = Utils.DataSerializer<DiscoveredDeviceList>.Deserialize(bytes);
                         }
                     }
                     catch { }
@@ -176,7 +175,7 @@ namespace GalvoLio.DataModel
             try
             {
                 var roamingSettings = ApplicationData.Current.LocalSettings;
-                roamingSettings.Values["MRUDevices"] = DataSerializer<DiscoveredDeviceList>.Serialize(_mruDevices);
+                roamingSettings.Values["MRUDevices"] = Utils.DataSerializer<DiscoveredDeviceList>.Serialize(_mruDevices);
             }
             catch { }
         }

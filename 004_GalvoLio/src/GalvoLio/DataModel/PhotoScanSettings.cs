@@ -1,3 +1,4 @@
+using System.Linq;
 using GalvoLio.Utils;
 
 namespace GalvoLio.DataModel
@@ -48,14 +49,14 @@ namespace GalvoLio.DataModel
 
         public void RestoreDefaults()
         {
-            DataType = DataTypeCollection.Find(t => t.Item1 == ScanDataType.Color);
-            PageSize = PageSizeCollection.Find(t => t.Item1 == ScanPageSize.EntireAvailable);
-            Compression = CompressionCollection.Find(t => t.Item1 == ScanCompression.Medium);
+            DataType = DataTypeCollection.FirstOrDefault(t => t.Item1 == ScanDataType.Color);
+            PageSize = PageSizeCollection.FirstOrDefault(t => t.Item1 == ScanPageSize.EntireAvailable);
+            Compression = CompressionCollection.FirstOrDefault(t => t.Item1 == ScanCompression.Medium);
             // Keep these defaults matching the constructor and DetermineCustomOrDefault. The ADF
             // option is left unchanged.
             Resolution = 200;
-            Source = SourceCollection.Find(t => t.Item1 == ScanSource.Glass);
-            FileType = FileTypeCollection.Find(t => t.Item1 == ScanFileType.Jpg);
+            Source = SourceCollection.FirstOrDefault(t => t.Item1 == ScanSource.Glass);
+            FileType = FileTypeCollection.FirstOrDefault(t => t.Item1 == ScanFileType.Jpg);
         }
 
         private void DetermineCustomOrDefault()

@@ -206,12 +206,11 @@ namespace GalvoLio.DataModel
 				{
 					// The resolution list must be swapped first so it matches the new source
 					// before listeners react to the Source change.
-					ResolutionCollection = (value.Item1 == ScanSource.Adf) ? ScanSettingsModel.AdfResolutionCollection : ScanSettingsModel.GlassResolutionCollection;
+					ResolutionCollection = (value.Item1 == ScanSource.AdfIfLoaded) ? ScanSettingsModel.AdfResolutionCollection : ScanSettingsModel.GlassResolutionCollection;
 					this.SetPropertyTuple(ref this.source, value);
-					// Clamps against the ADF list's maximum whatever the source, bypassing
-					// SetPropertyValue, so the clamped resolution is not written to settings; the
-					// event is raised by hand.
-					this.resolution = Math.Min(ScanSettingsModel.AdfResolutionCollection.Max(), this.resolution);
+					// Clamps against the new source's list maximum, bypassing SetPropertyValue, so the
+					// clamped resolution is not written to settings; the event is raised by hand.
+					this.resolution = Math.Min(ResolutionCollection.Max(), this.resolution);
 					this.OnPropertyChanged(() => this.Resolution);
 				}
 			}
@@ -267,7 +266,7 @@ namespace GalvoLio.DataModel
 		public Tuple<ScanPreset,String> Preset
 		{
 			get { return _preset; }
-			set { SetPropertyValue(ref _preset, value); }
+			set { SetPropertyTuple(ref _preset, value); }
 		}
 
 		private bool _normal;

@@ -3,7 +3,6 @@
 using System;
 using Windows.Storage;
 
-using GalvoLio.Logging;
 using GalvoLio.Utils;
 
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Windows.Graphics.Imaging;
 using Windows.Storage;
 using Windows.Storage.Streams;
-using Windows.System.Display;
 using Windows.UI.Xaml.Media.Imaging;
 using WelreVik;
 
@@ -278,7 +277,6 @@ namespace GalvoLio.Utils
                     // low      === 0.7-1.0
 
                     double valLevel = 0.0f;
-                    var qualityValue = new BitmapTypedValue (valLevel, Windows.Foundation.PropertyType.Single);
                     switch (compression)
                     {
                         case CompressionAmount.Low:
@@ -292,6 +290,8 @@ namespace GalvoLio.Utils
                             valLevel = 0.5;             // Medium quality (mid number)
                             break;
                     }
+                    var qualityValue = new BitmapTypedValue (valLevel, Windows.Foundation.PropertyType.Single);
+                    propertySet.Add ("ImageQuality", qualityValue);
                     var encoder = await BitmapEncoder.CreateAsync (BitmapEncoder.JpegEncoderId, outputStream, propertySet);
 
                     // Both DPI axes use DpiX from the source.

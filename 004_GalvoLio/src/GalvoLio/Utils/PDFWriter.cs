@@ -6,7 +6,6 @@ using Windows.Storage.Streams;
 using System.IO;
 using Windows.Graphics.Imaging;
 using Windows.Storage.Pickers;
-using Windows.Storage.Search;
 using System.Threading.Tasks;
 using System.Globalization;
 using System.Runtime.InteropServices.WindowsRuntime;
@@ -42,7 +41,7 @@ namespace GalvoLio.Utils
         private const string PDF_ENDFILE_1 = "{0} 0 obj\r<<\r/Type /Pages\r/Kids [{1}]\r/Count {2}\r>>\rendobj\r";
         private const string PDF_ENDFILE_2 = "<<\r/Type /Catalog\r/Pages {0} 0 R  \r>>\rendobj\r";
         private const string PDF_ENDFILE_3 = "<< /Creator ()\r/CreationDate ()\r/Author ()\r/Producer ()\r/Title ()\r/Subject ()\r>>\rendobj\r";
-        private const string PDF_ENDFILE_4 = "xref\r1 {0}\r0000000000 65535 f \r{1}trailer\r<<\r/Size {2}\r/Root {3} 0 R\r/Info {4} 0 R\r>>\rstartxref\r{5}\r%%EOF\r";
+        private const string PDF_ENDFILE_4 = "xref\r0 {0}\r0000000000 65535 f \r{1}trailer\r<<\r/Size {2}\r/Root {3} 0 R\r/Info {4} 0 R\r>>\rstartxref\r{5}\r%%EOF\r";
 
         protected async Task<UInt64> CurrentStreamPosition()
         {

@@ -54,7 +54,7 @@ namespace GalvoLio.ViewModels
         /// True focuses the Control; false moves focus to the nearest Control ancestor.
         /// </summary>
         public static readonly DependencyProperty StateProperty = DependencyProperty.RegisterAttached("State", 
-            typeof(bool), typeof(FocusStateManager), new PropertyMetadata(null, (s, e) => 
+            typeof(bool), typeof(FocusStateManager), new PropertyMetadata(false, (s, e) => 
         {
             var state = (bool)e.NewValue;
 

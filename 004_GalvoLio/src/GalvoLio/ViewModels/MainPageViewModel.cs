@@ -1,5 +1,4 @@
 using GalvoLio.DataModel;
-using GalvoLio.Strings;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -207,7 +206,7 @@ namespace GalvoLio.ViewModels
             }
             // Any content type other than Photo maps to the Document preset; obj must not be null.
             _appstate.SelectedPreset = (obj.Content == ContentType.Photo)?
-                    ScanPreset.STP_Photo : ScanPreset.STP_Document;
+                    ScanPreset.Photo : ScanPreset.Document;
             // The preset must be set before navigating so the scan page reads the chosen value.
             if( !_appstate.PageNavigator.Navigate("Scan"))
             {

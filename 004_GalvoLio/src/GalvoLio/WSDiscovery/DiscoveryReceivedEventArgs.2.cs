@@ -6,7 +6,7 @@ namespace GalvoLio.WSDiscovery
     /// <summary>
     /// This class contains the arguments to be passed with a DiscoveryReceived Event.
     /// </summary>
-    public class DiscoveryReceivedEventArgs:EventArgs
+    public partial class DiscoveryReceivedEventArgs:EventArgs
     {
         /// <summary>
         /// Holds the new DiscoveredDevice

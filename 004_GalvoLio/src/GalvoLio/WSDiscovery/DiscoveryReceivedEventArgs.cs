@@ -6,7 +6,7 @@ namespace GalvoLio.WSDiscovery
     /// <summary>
     /// Carries the device found by discovery; the setter is public, so a handler can replace it.
     /// </summary>
-    public class DiscoveryReceivedEventArgs : EventArgs
+    public partial class DiscoveryReceivedEventArgs : EventArgs
     {
         public DiscoveredDevice device { get; set; }
     }

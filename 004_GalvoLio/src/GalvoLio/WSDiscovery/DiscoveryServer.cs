@@ -9,7 +9,6 @@ using WelreVik;
 using GalvoLio.DataModel;
 using Windows.Storage.Streams;
 using Windows.Networking.Connectivity;
-using LEDM = GalvoLio.LEDM;
 using APIHelperInterface;
 using Windows.Networking;
 
@@ -389,7 +388,7 @@ namespace GalvoLio.WSDiscovery
                                     // Only the first probe match is used. The device is marked
                                     // IsFixedIP because it was reached by address and not by
                                     // multicast.
-                                    WSDiscoveredDevice dev = new WSDiscoveredDevice(matches[0], apiHelper_); dev.IsFixedIP = true;
+                                    WSDiscoveredDevice dev = new WSDiscoveredDevice(matches[0], apiHelper_, _isWSScanOnly); dev.IsFixedIP = true;
 
                                     if (dev.DeviceTypes.Count == 0)
                                     {

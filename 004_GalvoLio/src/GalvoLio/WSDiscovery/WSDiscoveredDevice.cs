@@ -39,7 +39,7 @@ namespace GalvoLio.WSDiscovery
         {
             using (var log = new WelreVik.Logging(this, "Refresh"))
             {
-                DiscoveryServer wsd = new DiscoveryServer(apiHelper_, false);
+                DiscoveryServer wsd = new DiscoveryServer(apiHelper_, _isWSScanOnly);
 
                 IsOnline = false;
 

@@ -7,7 +7,6 @@ namespace GalvoLio.WSDiscovery
     using System.Xml.Serialization;
     using System.Threading.Tasks;
     using WelreVik;
-    using GalvoLio.WSDiscovery.Helpers;
     using APIHelperInterface;
     
     /// <summary>

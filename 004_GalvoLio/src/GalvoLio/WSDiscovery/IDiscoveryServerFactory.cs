@@ -1,0 +1,7 @@
+namespace GalvoLio.WSDiscovery
+{
+    public interface IDiscoveryServerFactory
+    {
+        IDiscoveryServer CreateDiscoveryServer(bool isWSScanOnly = false);
+    }
+}
