@@ -45,8 +45,8 @@ public class AppTests : IDisposable
         Assert.True(met);
     }
 
-    /// <summary>Shows the settings pane, picks the command with that id and returns the content of the flyout it opens.</summary>
-    static T OpenFlyout<T>(string id)
+    /// <summary>Shows the settings pane and picks the command with that id.</summary>
+    static void PickSetting(string id)
     {
         SettingsCommand command = null;
         Windows.Foundation.TypedEventHandler<SettingsPane, SettingsPaneCommandsRequestedEventArgs> take =
@@ -55,6 +55,12 @@ public class AppTests : IDisposable
         SettingsPane.Show();
         SettingsPane.GetForCurrentView().CommandsRequested -= take;
         Ui(() => command.Invoked(command));
+    }
+
+    /// <summary>The content of the flyout that the settings command with that id opens.</summary>
+    static T OpenFlyout<T>(string id)
+    {
+        PickSetting(id);
         return (T)((SettingsFlyout2)VisualTreeHelper.GetOpenPopups(Window.Current).Last().Child).Content;
     }
 
@@ -65,7 +71,7 @@ public class AppTests : IDisposable
         var page = Assert.IsType<MainPage>(((Frame)Window.Current.Content).Content);
         Assert.Equal(2, ((GridView)page.FindName("itemGridView")).Items.Count);
         Assert.Contains("GalvoLio.MainPage", output.ToString());
-        Assert.Contains("No device selected", output.ToString());
+        Assert.Contains(App.LoadString("No device selected"), output.ToString());
     }
 
     [Fact]
@@ -76,10 +82,10 @@ public class AppTests : IDisposable
             scanner.Start();
             Start("galvolio:?ipaddr=" + scanner.HttpAddress);
             Assert.StartsWith(scanner.Options.Name, App.AppState.DeviceInfo.CurrentDevice.Name);
-            Assert.DoesNotContain("No device selected", output.ToString());
+            Assert.DoesNotContain(App.LoadString("No device selected"), output.ToString());
         }
         Start("galvolio:?ipaddr=127.0.0.1:5392");
-        Assert.Contains("Cannot Contact Device", output.ToString());
+        Assert.Contains(string.Format(App.LoadString("Cannot Contact Device"), "127.0.0.1:5392"), output.ToString());
     }
 
     [Fact]
@@ -106,7 +112,7 @@ public class AppTests : IDisposable
             WaitFor(() => resolution.Items.Count > 0);
             Ui(() => resolution.SelectedIndex = resolution.Items.IndexOf(300));
 
-            var preferences = OpenFlyout<AppPreferences>("appPreferences");
+            var preferences = OpenFlyout<GalvoLio.AppPreferences>("appPreferences");
             var docName = (TextBox)preferences.FindName("DocFilenameTextBox");
             var photoName = new FrameworkElementAutomationPeer((TextBox)preferences.FindName("PhotoFilenameTextBox"));
             Ui(() =>
@@ -119,6 +125,10 @@ public class AppTests : IDisposable
                 photoName.SetFocus();
             });
             Assert.Equal("Letters", docName.Text);
+
+            OpenFlyout<AboutUserControl>("about");
+            PickSetting("privacyStatement");
+            Assert.Contains("[Launcher] " + App.LoadString("PrivacyStatementURL"), output.ToString());
 
             Start();
             Assert.StartsWith(scanner.Options.Name, App.AppState.DeviceInfo.CurrentDevice.Name);

@@ -23,7 +23,7 @@ namespace SynchronizedList.Behaviors
             "_State",
             typeof(SynchronizedCollection),
             typeof(SynchronizedCollection),
-            new PropertyMetadata(null, OnBackingCollectionChanged));
+            new PropertyMetadata(null));
 
 
         #region Custom Properties
@@ -158,11 +158,9 @@ namespace SynchronizedList.Behaviors
                     //create the internal state if we need to
                     if (theState == null)
                     {
-                        // The state object is created only inside this method and is never stored
-                        // with SetState here, so GetState keeps returning null and a fresh state
-                        // and selection handler are created on each non-null assignment.
                         theState = new SynchronizedCollection();
                         theState.Attach(control, newCollection);
+                        SetState(control, theState);
                     }
                     
                     var asObservable = newCollection as INotifyCollectionChanged;
