@@ -48,9 +48,8 @@ namespace ScannerDevice
 
         public void Start()
         {
-            udp = new UdpClient();
-            udp.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            udp.Client.Bind(new IPEndPoint(IPAddress.Loopback, UdpPort));
+            // Without ReuseAddress: a second stand-in fails to bind rather than sharing the port.
+            udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, UdpPort));
             Task.Run(Receive);
         }
 
