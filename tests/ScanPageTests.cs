@@ -217,8 +217,8 @@ public class ScanPageTests : IDisposable
         int before = vm.ScannedItems.Count;
         Press(page, "scanButton");
         WaitFor(() => !vm.IsScanning);
-        var scanned = vm.ScannedItems.Skip(before).ToList();
-        Assert.Equal(3, scanned.Count);
-        Assert.All(scanned, i => Assert.True(page.FileOpenPickerUI.ContainsFile(i.Guid.ToString())));
+        // The photo preset (the selected one) scans the glass: one page.
+        var scanned = Assert.Single(vm.ScannedItems.Skip(before));
+        Assert.True(page.FileOpenPickerUI.ContainsFile(scanned.Guid.ToString()));
     }
 }

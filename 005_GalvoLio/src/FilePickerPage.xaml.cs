@@ -28,6 +28,7 @@ namespace GalvoLio
             ButtonClickedEventManager.SetButtonClickedCommand(cancelButton, _viewModel.CancelCommand);
             _viewModel.PropertyChanged += OnViewModelPropertyChanged;
             _viewModel.ScannedItems.CollectionChanged += OnScannedItemsChanged;
+            ShowScanning();
         }
 
         /// <summary>
@@ -48,6 +49,19 @@ namespace GalvoLio
             {
                 statusText.Text = _viewModel.Status;
             }
+            else if (e.PropertyName == "IsScanning")
+            {
+                ShowScanning();
+            }
+        }
+
+        /// <summary>
+        /// While a scan runs, its cancel button takes the place of the scan button.
+        /// </summary>
+        private void ShowScanning()
+        {
+            scanButton.Visibility = _viewModel.IsScanning ? Visibility.Collapsed : Visibility.Visible;
+            cancelButton.Visibility = _viewModel.IsScanning ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private async void OnScannedItemsChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -35,6 +35,7 @@ namespace GalvoLio
             ButtonClickedEventManager.SetButtonClickedCommand(deleteButton, _viewModel.DeleteCommand);
             ButtonClickedEventManager.SetButtonClickedCommand(saveButton, _viewModel.SaveCommand);
             statusText.Text = _viewModel.Status ?? "";
+            ShowScanning();
         }
 
         /// <summary>
@@ -61,6 +62,19 @@ namespace GalvoLio
             {
                 statusText.Text = _viewModel.Status;
             }
+            else if (e.PropertyName == "IsScanning")
+            {
+                ShowScanning();
+            }
+        }
+
+        /// <summary>
+        /// While a scan runs, its cancel button takes the place of the scan button.
+        /// </summary>
+        private void ShowScanning()
+        {
+            scanButton.Visibility = _viewModel.IsScanning ? Visibility.Collapsed : Visibility.Visible;
+            cancelButton.Visibility = _viewModel.IsScanning ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>

@@ -163,7 +163,7 @@ namespace Windows.Graphics.Imaging
         internal static SKColorType ColorType(BitmapPixelFormat f) =>
             f == BitmapPixelFormat.Gray8 ? SKColorType.Gray8 : f == BitmapPixelFormat.Rgba8 ? SKColorType.Rgba8888 : SKColorType.Bgra8888;
 
-        /// <summary>The JFIF density as dots per inch (dots per cm converted); 96 when the image has none.</summary>
+        /// <summary>The JFIF (or BMP) density as dots per inch; 96 when the image has none.</summary>
         internal static (double, double) Density(byte[] j)
         {
             if (j.Length > 18 && j[0] == 0xFF && j[1] == 0xD8 && j[2] == 0xFF && j[3] == 0xE0 && j[6] == 'J' && j[7] == 'F' && j[8] == 'I' && j[9] == 'F'
@@ -171,6 +171,11 @@ namespace Windows.Graphics.Imaging
             {
                 double f = j[13] == 2 ? 2.54 : 1, x = (j[14] << 8 | j[15]) * f, y = (j[16] << 8 | j[17]) * f;
                 if (x > 0 && y > 0) return (x, y);
+            }
+            if (j.Length > 46 && j[0] == 'B' && j[1] == 'M')
+            {
+                double x = BitConverter.ToInt32(j, 38) * 0.0254, y = BitConverter.ToInt32(j, 42) * 0.0254;
+                if (x > 0 && y > 0) return (Math.Round(x), Math.Round(y));
             }
             return (96, 96);
         }

@@ -252,7 +252,7 @@ namespace Windows.UI.Xaml.Controls.Primitives
     {
         int _selectedIndex = -1;
         public event SelectionChangedEventHandler SelectionChanged;
-        public object SelectedItem => _selectedIndex >= 0 ? Items[_selectedIndex] : null;
+        public object SelectedItem { get => _selectedIndex >= 0 ? Items[_selectedIndex] : null; set => SelectedIndex = Items.IndexOf(value); }
         public int SelectedIndex
         {
             get => _selectedIndex;

@@ -69,13 +69,14 @@ namespace Windows.UI.Xaml.Controls
 
         void Show(Type type, object parameter, NavigationMode mode)
         {
-            object content = Activator.CreateInstance(type);
+            object content = Activator.CreateInstance(type), shown = Content;
             if (Content is Page old) old.OnNavigatedFrom(new NavigationEventArgs(content, parameter, type, mode));
             if (content is Page page) page.Frame = this;
             Content = content;
             CurrentSourcePageType = type;
             parameter_ = parameter;
             if (content is Page p) p.OnNavigatedTo(new NavigationEventArgs(content, parameter, type, mode));
+            if (Window.Current.Content == this) { FrameworkElement.SetLoaded(shown, false); FrameworkElement.SetLoaded(content, true); }
         }
     }
 }
