@@ -1,14 +1,20 @@
 using System;
 using System.Threading;
 using Windows.UI.Xaml;
+using Windows.UI.Xaml.Resources;
 using Windows.UI.Core;
 using Windows.UI.Popups;
 using System.Runtime;
+using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media;
+using Windows.UI.Text;
 using Windows.Networking.Sockets;
 using Windows.Networking.Connectivity;
 using Windows.Networking;
 using Windows.Storage.Streams;
+using Windows.UI.Xaml.Automation;
+using Windows.UI.Core.AnimationMetrics;
+using Windows.UI.Input;
 using Windows.UI;
 
 using APIHelperInterface;

@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using Windows.Storage;
 using GalvoLio.Utils;
 using GalvoLio.WSDiscovery;
+using Windows.Storage.Search;
 using Windows.Devices.Enumeration;
 using Windows.Storage.AccessCache;
 using Windows.Storage.Streams;

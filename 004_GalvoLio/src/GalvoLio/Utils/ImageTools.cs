@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Windows.Graphics.Imaging;
 using Windows.Storage;
 using Windows.Storage.Streams;
+using Windows.System.Display;
 using Windows.UI.Xaml.Media.Imaging;
 using WelreVik;
 

@@ -6,6 +6,7 @@ using Windows.Storage.Streams;
 using System.IO;
 using Windows.Graphics.Imaging;
 using Windows.Storage.Pickers;
+using Windows.Storage.Search;
 using System.Threading.Tasks;
 using System.Globalization;
 using System.Runtime.InteropServices.WindowsRuntime;
