@@ -91,8 +91,8 @@ namespace Tests
             Assert.Equal(2, items.Count);
             foreach (var item in items)
             {
-                var (w, h, _) = await JpegSize(item.Path);
-                Assert.Equal((1700u, 2200u), (w, h));
+                var (w, h, dpi) = await JpegSize(item.Path);
+                Assert.Equal((1700u, 2200u, 200.0), (w, h, dpi));
             }
             Assert.Equal(2, items.Select(i => i.Path).Distinct().Count());
         }
