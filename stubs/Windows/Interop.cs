@@ -188,16 +188,11 @@ namespace System.IO
     public static partial class WindowsRuntimeStreamExtensions
     {
         public static Stream AsStreamForRead(this IInputStream windowsRuntimeStream) => ((RandomAccessStreamOverStream)windowsRuntimeStream).Stream;
-        public static Stream AsStreamForWrite(this IOutputStream windowsRuntimeStream) => ((RandomAccessStreamOverStream)windowsRuntimeStream).Stream;
         public static Stream AsStream(this IRandomAccessStream windowsRuntimeStream) => ((RandomAccessStreamOverStream)windowsRuntimeStream).Stream;
-        public static IRandomAccessStream AsRandomAccessStream(this Stream stream) => new RandomAccessStreamOverStream(stream);
     }
 
     public static partial class WindowsRuntimeStorageExtensions
     {
-        public static Task<Stream> OpenStreamForReadAsync(this IStorageFile windowsRuntimeFile) =>
-            Task.FromResult<Stream>(new FileStream(windowsRuntimeFile.Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete));
-
         public static Task<Stream> OpenStreamForWriteAsync(this IStorageFile windowsRuntimeFile) =>
             Task.FromResult<Stream>(new FileStream(windowsRuntimeFile.Path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete));
     }

@@ -58,12 +58,9 @@ namespace Windows.Data.Json
         public static JsonObject Parse(string input) => JsonText.FromNode(JsonNode.Parse(input)).GetObject();
 
         public void SetNamedValue(string name, IJsonValue value) => this[name] = value;
-        public IJsonValue GetNamedValue(string name) => this[name];
         public string GetNamedString(string name) => this[name].GetString();
         public double GetNamedNumber(string name) => this[name].GetNumber();
         public bool GetNamedBoolean(string name) => this[name].GetBoolean();
-        public JsonObject GetNamedObject(string name) => this[name].GetObject();
-        public JsonArray GetNamedArray(string name) => this[name].GetArray();
 
         public JsonValueType ValueType => JsonValueType.Object;
         public string GetString() => throw new InvalidOperationException("JSON value is not a string");

@@ -107,19 +107,4 @@ namespace Windows.Storage.Pickers
             return Picker.Start(SuggestedStartLocation).CreateFileAsync(name, CreationCollisionOption.ReplaceExisting);
         }
     }
-
-    /// <summary>Picks the first file (by name) of the allowed types in the folder it opens at, or none.</summary>
-    public sealed partial class FileOpenPicker
-    {
-        public PickerLocationId SuggestedStartLocation { get; set; }
-        public string CommitButtonText { get; set; }
-        public PickerViewMode ViewMode { get; set; }
-        public IList<string> FileTypeFilter { get; } = new List<string>();
-        public string SettingsIdentifier { get; set; }
-
-        public IAsyncOperation<StorageFile> PickSingleFileAsync() => AsyncInfo.Now(() =>
-            Directory.GetFiles(Picker.Start(SuggestedStartLocation).Path).OrderBy(p => p, StringComparer.Ordinal)
-                .Where(p => FileTypeFilter.Contains("*") || FileTypeFilter.Contains(global::System.IO.Path.GetExtension(p), StringComparer.OrdinalIgnoreCase))
-                .Select(p => new StorageFile(p)).FirstOrDefault());
-    }
 }

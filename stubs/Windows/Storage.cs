@@ -129,13 +129,6 @@ namespace Windows.Storage
         public IAsyncOperation<IReadOnlyList<StorageFile>> GetFilesAsync() => AsyncInfo.Now<IReadOnlyList<StorageFile>>(() =>
             Directory.GetFiles(Path).OrderBy(p => p, StringComparer.Ordinal).Select(p => new StorageFile(p)).ToList());
 
-        public IAsyncOperation<StorageFolder> CreateFolderAsync(string desiredName, CreationCollisionOption options) => AsyncInfo.Now(() =>
-        {
-            string path = Target(Path, desiredName, options);
-            if (options == CreationCollisionOption.ReplaceExisting && Directory.Exists(path)) Directory.Delete(path, true);
-            return Ensure(path);
-        });
-
         public IAsyncOperation<StorageFolder> GetFolderAsync(string name) => GetFolderFromPathAsync(global::System.IO.Path.Combine(Path, name));
 
         public IAsyncAction DeleteAsync() => AsyncInfo.Now(() => Directory.Delete(Path, true));

@@ -120,8 +120,6 @@ namespace Windows.Storage.Streams
 
         internal DataReader(byte[] loaded) { buffer_.AddRange(loaded); }
 
-        public static DataReader FromBuffer(IBuffer buffer) => new DataReader(buffer.ToArray());
-
         public InputStreamOptions InputStreamOptions { get; set; }
         public UnicodeEncoding UnicodeEncoding { get; set; }
         public ByteOrder ByteOrder { get; set; } = ByteOrder.BigEndian;
@@ -147,19 +145,6 @@ namespace Windows.Storage.Streams
         }
 
         public void ReadBytes(byte[] value) => Take(value.Length).CopyTo(value, 0);
-        public byte ReadByte() => Take(1)[0];
-        public IBuffer ReadBuffer(uint length) => Take((int)length).AsBuffer();
-
-        public string ReadString(uint codeUnitCount)
-        {
-            if (UnicodeEncoding == UnicodeEncoding.Utf8)
-            {
-                // Code units of UTF-8 are bytes.
-                return Encoding.UTF8.GetString(Take((int)codeUnitCount));
-            }
-            var enc = UnicodeEncoding == UnicodeEncoding.Utf16LE ? Encoding.Unicode : Encoding.BigEndianUnicode;
-            return enc.GetString(Take((int)codeUnitCount * 2));
-        }
 
         public IInputStream DetachStream() { var s = stream_; stream_ = null; return s; }
 
@@ -177,7 +162,6 @@ namespace Windows.Storage.Streams
 
         public UnicodeEncoding UnicodeEncoding { get; set; }
         public ByteOrder ByteOrder { get; set; } = ByteOrder.BigEndian;
-        public uint UnstoredBufferLength => (uint)buffer_.Length;
 
         public void WriteBytes(byte[] value) => buffer_.Write(value, 0, value.Length);
         public void WriteByte(byte value) => buffer_.WriteByte(value);
@@ -196,15 +180,6 @@ namespace Windows.Storage.Streams
             WriteBytes(a);
         }
 
-        public uint WriteString(string value)
-        {
-            var enc = UnicodeEncoding == UnicodeEncoding.Utf8 ? Encoding.UTF8 :
-                      UnicodeEncoding == UnicodeEncoding.Utf16LE ? Encoding.Unicode : Encoding.BigEndianUnicode;
-            var a = enc.GetBytes(value);
-            WriteBytes(a);
-            return (uint)a.Length;
-        }
-
         public IAsyncOperation<uint> StoreAsync()
         {
             return AsyncInfo.Run(async token =>
@@ -217,13 +192,6 @@ namespace Windows.Storage.Streams
         }
 
         public IAsyncOperation<bool> FlushAsync() => stream_.FlushAsync();
-
-        public IBuffer DetachBuffer()
-        {
-            var a = buffer_.ToArray();
-            buffer_.SetLength(0);
-            return a.AsBuffer();
-        }
 
         public IOutputStream DetachStream() { var s = stream_; stream_ = null; return s; }
 

@@ -31,7 +31,6 @@ namespace Windows.UI.Xaml
 
         public static Application Current { get; private set; }
         public event SuspendingEventHandler Suspending;
-        public event EventHandler<object> Resuming;
 
         protected virtual void OnLaunched(LaunchActivatedEventArgs args) { }
         protected virtual void OnActivated(IActivatedEventArgs args) { }
@@ -78,15 +77,6 @@ namespace Windows.UI.Xaml
             app._ui.WaitIdle();
             SpinWait.SpinUntil(() => operation.Deferrals == 0);
             _state = ApplicationExecutionState.Suspended;
-        }
-
-        /// <summary>Stand-in host: the user comes back to a suspended app; Resuming is raised on its UI thread.</summary>
-        public static void Resume()
-        {
-            var app = Current;
-            _state = ApplicationExecutionState.Running;
-            app._ui.Post(_ => app.Resuming?.Invoke(app, null), null);
-            app._ui.WaitIdle();
         }
     }
 
@@ -222,7 +212,6 @@ namespace Windows.ApplicationModel.Activation
         internal LaunchActivatedEventArgs(ApplicationExecutionState previous) { PreviousExecutionState = previous; }
         public ActivationKind Kind => ActivationKind.Launch;
         public ApplicationExecutionState PreviousExecutionState { get; }
-        public string Arguments => "";
     }
 
     public sealed partial class ProtocolActivatedEventArgs : IActivatedEventArgs
@@ -268,6 +257,5 @@ namespace Windows.Storage.Pickers.Provider
         }
 
         public bool ContainsFile(string id) => _files.ContainsKey(id);
-        public void RemoveFile(string id) => _files.Remove(id);
     }
 }

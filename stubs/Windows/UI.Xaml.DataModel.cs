@@ -73,13 +73,6 @@ namespace Windows.UI.Xaml
                 dp.Metadata.PropertyChangedCallback?.Invoke(this, new DependencyPropertyChangedEventArgs(dp, old, value));
         }
 
-        public void ClearValue(DependencyProperty dp)
-        {
-            object old = GetValue(dp);
-            _values.Remove(dp);
-            if (!Equals(old, dp.Metadata.DefaultValue))
-                dp.Metadata.PropertyChangedCallback?.Invoke(this, new DependencyPropertyChangedEventArgs(dp, old, dp.Metadata.DefaultValue));
-        }
     }
 
     public partial class RoutedEventArgs
@@ -140,11 +133,6 @@ namespace Windows.UI.Core
 {
     public partial struct CorePhysicalKeyStatus
     {
-        public uint RepeatCount;
-        public uint ScanCode;
-        public bool IsExtendedKey;
-        public bool IsMenuKeyDown;
-        public bool WasKeyDown;
         public bool IsKeyReleased;
     }
 }
@@ -183,7 +171,6 @@ namespace Windows.UI.Xaml.Controls
     {
         public static readonly DependencyProperty ToolTipProperty =
             DependencyProperty.RegisterAttached("ToolTip", typeof(object), typeof(ToolTipService), new PropertyMetadata(null));
-        public static object GetToolTip(DependencyObject element) => element.GetValue(ToolTipProperty);
         public static void SetToolTip(DependencyObject element, object value) => element.SetValue(ToolTipProperty, value);
     }
 

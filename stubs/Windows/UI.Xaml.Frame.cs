@@ -40,8 +40,6 @@ namespace Windows.UI.Xaml.Controls
         object parameter_;
 
         public Type CurrentSourcePageType { get; private set; }
-        public bool CanGoBack => back_.Count > 0;
-        public bool CanGoForward => forward_.Count > 0;
 
         public bool Navigate(Type sourcePageType) => Navigate(sourcePageType, null);
 

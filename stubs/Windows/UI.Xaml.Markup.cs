@@ -24,7 +24,6 @@ namespace Windows.UI.Xaml.Markup
 
     public partial struct XmlnsDefinition
     {
-        public string XmlNamespace;
         public string Namespace;
     }
 }

@@ -290,6 +290,5 @@ namespace Windows.UI.Xaml.Controls
     {
         public ISemanticZoomInformation ZoomedInView { get; set; }
         public ISemanticZoomInformation ZoomedOutView { get; set; }
-        public bool IsZoomedInViewActive { get; set; } = true;
     }
 }
