@@ -114,6 +114,8 @@ public class AppTests : IDisposable
 
             var preferences = OpenFlyout<GalvoLio.AppPreferences>("appPreferences");
             var docName = (TextBox)preferences.FindName("DocFilenameTextBox");
+            Assert.Equal("DocScan", docName.Text);
+            Assert.Equal("PhotoScan", ((TextBox)preferences.FindName("PhotoFilenameTextBox")).Text);
             var photoName = new FrameworkElementAutomationPeer((TextBox)preferences.FindName("PhotoFilenameTextBox"));
             Ui(() =>
             {
@@ -135,6 +137,7 @@ public class AppTests : IDisposable
             Assert.Equal(ScanDataType.Gray, App.AppState.PhotoScanSettings.DataType.Item1);
             Assert.Equal(300, App.AppState.DocumentScanSettings.Resolution);
             Assert.Equal("Letters", App.AppState.AppPreferences.DocBaseFilename);
+            Assert.Equal("Letters", ((TextBox)OpenFlyout<GalvoLio.AppPreferences>("appPreferences").FindName("DocFilenameTextBox")).Text);
         }
     }
 }

@@ -33,7 +33,10 @@ namespace Windows.UI.Xaml
     {
         internal readonly Dictionary<string, object> Names = new Dictionary<string, object>();
 
-        public object DataContext { get; set; }
+        object _dataContext;
+
+        /// <summary>Setting it updates the one-way bindings that take their source from it.</summary>
+        public object DataContext { get => _dataContext; set { _dataContext = value; Bind(this); } }
 
         /// <summary>An element named (x:Name) in the XAML loaded into this one.</summary>
         public object FindName(string name) => Names.TryGetValue(name, out var element) ? element : null;
@@ -52,10 +55,13 @@ namespace Windows.UI.Xaml
         {
             if (element is FrameworkElement fe)
                 (loaded ? fe.Loaded : fe.Unloaded)?.Invoke(fe, new RoutedEventArgs { OriginalSource = fe });
-            var children = element is Panel panel ? panel.Children.ToArray<object>()
-                : new[] { (element as ContentControl)?.Content ?? (element as UserControl)?.Content ?? (element as ContentPresenter)?.Content ?? (element as Popup)?.Child };
-            foreach (var child in children.Where(c => c != null)) Raise(child, loaded);
+            foreach (var child in Children(element)) Raise(child, loaded);
         }
+
+        static IEnumerable<object> Children(object element) =>
+            (element is Panel panel ? panel.Children.ToArray<object>()
+                : new[] { (element as ContentControl)?.Content ?? (element as UserControl)?.Content ?? (element as ContentPresenter)?.Content ?? (element as Popup)?.Child })
+            .Where(c => c != null);
     }
 }
 

@@ -1,10 +1,13 @@
-// Stand-in for the XAML loading of Application.LoadComponent: elements, names, event handlers and plain values; bindings, styles and resources are left out.
+// Stand-in for the XAML loading of Application.LoadComponent: elements, names, event handlers, plain values and one-way bindings; other markup extensions, styles and resources are left out.
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Windows.UI.Xaml.Markup;
 
@@ -90,7 +93,13 @@ namespace Windows.UI.Xaml
                 }
                 return;
             }
-            // Other namespaces (design-time, compatibility) and markup extensions such as {Binding} are left out.
+            var binding = Regex.Match(value, @"^\{Binding (\w+), Mode=OneWay\}$");
+            if (binding.Success && target is FrameworkElement bound)
+            {
+                bound.Bindings.Add(new OneWayBinding(target.GetType().GetProperty(name), binding.Groups[1].Value));
+                return;
+            }
+            // Other namespaces (design-time, compatibility) and other markup extensions are left out.
             if (attribute.Name.NamespaceName != "" || value.StartsWith("{")) return;
 
             int dot = name.IndexOf('.');
@@ -137,5 +146,49 @@ namespace Windows.UI.Xaml
         /// <summary>The property as the framework declares it, not as a derived class of the app may hide it.</summary>
         static PropertyInfo FrameworkProperty(Type type, string name) =>
             type.GetProperties().FirstOrDefault(p => p.Name == name && p.DeclaringType.Assembly == typeof(Application).Assembly);
+    }
+
+    public partial class FrameworkElement
+    {
+        internal readonly List<OneWayBinding> Bindings = new List<OneWayBinding>();
+
+        /// <summary>Updates the bindings of the element and of the elements within it that have no DataContext of their own.</summary>
+        static void Bind(object element)
+        {
+            if (element is FrameworkElement fe) fe.Bindings.ForEach(b => b.Update(fe));
+            foreach (var child in Children(element).Where(c => (c as FrameworkElement)?.DataContext == null)) Bind(child);
+        }
+    }
+
+    /// <summary>
+    /// {Binding Path, Mode=OneWay}: the property takes the value of Path from the nearest DataContext
+    /// (the element's own, else its nearest parent's), and again whenever that raises PropertyChanged for Path.
+    /// </summary>
+    sealed class OneWayBinding
+    {
+        readonly PropertyInfo _property;
+        readonly string _path;
+        FrameworkElement _target;
+        object _source;
+
+        internal OneWayBinding(PropertyInfo property, string path) { _property = property; _path = path; }
+
+        internal void Update(FrameworkElement target)
+        {
+            if (_source is INotifyPropertyChanged old) old.PropertyChanged -= OnSourceChanged;
+            _target = target;
+            _source = null;
+            for (var element = target; element != null && _source == null; element = element.Parent as FrameworkElement)
+                _source = element.DataContext;
+            if (_source is INotifyPropertyChanged source) source.PropertyChanged += OnSourceChanged;
+            if (_source != null) Set();
+        }
+
+        void OnSourceChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == _path) Set();
+        }
+
+        void Set() => _property.SetValue(_target, _source.GetType().GetProperty(_path).GetValue(_source));
     }
 }
