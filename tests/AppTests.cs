@@ -97,6 +97,7 @@ public class AppTests : IDisposable
             Start();
 
             var selectDevice = OpenFlyout<SelectDeviceSettings>("selDevice");
+            Assert.Equal(646, ((SettingsFlyout2)VisualTreeHelper.GetOpenPopups(Window.Current).Last().Child).Width);
             var devices = (ListBox)selectDevice.FindName("AvailableDevicesList");
             Ui(() => new ButtonAutomationPeer((Button)selectDevice.FindName("RefreshButton")).Invoke());
             WaitFor(() => devices.Items.Cast<DiscoveredDevice>().Any(d => d.Name.StartsWith(scanner.Options.Name)));

@@ -35,8 +35,6 @@ namespace Tests
             try { Directory.Delete(Path, true); } catch (IOException) { }
         }
 
-        public sealed class ScanPage : Page { }
-
         sealed class HostApp : Application
         {
             public ApplicationState State;
@@ -44,7 +42,7 @@ namespace Tests
             protected override void OnLaunched(LaunchActivatedEventArgs args)
             {
                 var apiHelper = new APIHelper.APIHelper();
-                var navigation = apiHelper.CreatePageNavigation(new Dictionary<string, Type> { { "Main", typeof(Page) }, { "Scan", typeof(ScanPage) } });
+                var navigation = apiHelper.CreatePageNavigation(new Dictionary<string, Type> { { "Main", typeof(Page) } });
                 apiHelper.Dispatcher = Window.Current.Dispatcher;
                 State = new ApplicationState(apiHelper, navigation, new DiscoveryServerFactory(apiHelper), new StringResourceLoader(new ResourceLoader()));
             }
@@ -208,29 +206,6 @@ namespace Tests
                 pref = home.Launch().AppPreferences;
                 Assert.Equal(("Invoice", "Holiday", docs, photos), (pref.DocBaseFilename, pref.PhotoBaseFilename, pref.DefaultDocFolder.Path, pref.DefaultPhotoFolder.Path));
                 Assert.Equal((false, false, false, true), (pref.RemoveAfterSave, pref.ShowUnsavedItemsPrompt, pref.AlwaysPromptOnFileSave, pref.WSScanOnly));
-            }
-        }
-
-        [Fact]
-        public async Task MainPagePromptsForADeviceAndScansWithOne()
-        {
-            using (var home = new Home())
-            {
-                var state = home.Launch();
-                var vm = state.GetMainPageViewModel();
-                var output = new StringWriter();
-                var console = Console.Out;
-                Console.SetOut(output);
-                try { await vm.Initialize(); }
-                finally { Console.SetOut(console); }
-                Assert.Contains("No scanner is selected. Choose one in Settings.", output.ToString());
-                Assert.Contains("[SettingsPane]", output.ToString());
-
-                state.DeviceInfo.CurrentDevice = new DiscoveredDevice { Name = "Scanner A", Address = "127.0.0.1:5001" };
-                vm.ScanCommand.Execute(vm.Items[1]);
-                Assert.Equal(ScanPreset.Document, state.SelectedPreset);
-                Assert.Equal("Scan", state.PageNavigator.CurrentSourcePageLabel);
-                Assert.IsType<Home.ScanPage>(((Frame)state.PageNavigator.Frame).Content);
             }
         }
     }

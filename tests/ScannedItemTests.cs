@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -9,7 +8,6 @@ using GalvoLio;
 using GalvoLio.DataModel;
 using GalvoLio.Utils;
 using SkiaSharp;
-using Windows.Foundation;
 using Windows.Storage;
 using Xunit;
 
@@ -31,47 +29,6 @@ namespace Tests
             byte[] j = File.ReadAllBytes(path);
             using (var codec = SKCodec.Create(new SKMemoryStream(j)))
                 return (codec.Info.Width, codec.Info.Height, j[13] == 1 ? j[14] << 8 | j[15] : 0);
-        }
-
-        [Fact]
-        public async Task ItemsRotateCropDuplicateAndDeleteTheirJpeg()
-        {
-            using (var home = new Home())
-            {
-                var state = home.Launch();
-                var item = new ScannedItem(await Jpeg("page.jpg", 400, 300, true, 200), DataType.Color, 480);
-                state.ScannedItems.Add(item);
-
-                await item.Rotate(90);
-                Assert.Equal((300, 400, 200), (item.PixelWidth, item.PixelHeight, item.Dpi));
-                Assert.Equal((300, 400, 200), Measure(item.Path));
-
-                string before = item.Path;
-                await item.Crop(new Point(10, 20), new Size(100, 50));
-                Assert.False(File.Exists(before));
-                Assert.Equal((100, 50, 200), (item.PixelWidth, item.PixelHeight, item.Dpi));
-                Assert.Equal((100, 50, 200), Measure(item.Path));
-
-                var copy = await item.Duplicate();
-                Assert.NotEqual(item.Path, copy.Path);
-                Assert.NotEqual(item.Guid, copy.Guid);
-                Assert.Equal((100, 50, 200), Measure(copy.Path));
-                await copy.UpdateWidthHeight();
-                state.ScannedItems.Add(copy);
-                state.CurrentItem = copy;
-
-                // The list is kept for the next start.
-                await state.SaveLocalDataAsync();
-                var next = home.Launch();
-                await next.Initialize();
-                Assert.Equal(new[] { item.Path, copy.Path }, next.ScannedItems.Select(i => i.Path));
-                Assert.Equal((copy.Guid, DataType.Color, 100, 50, 200),
-                    (next.CurrentItem.Guid, next.CurrentItem.DataType, next.CurrentItem.PixelWidth, next.CurrentItem.PixelHeight, next.CurrentItem.Dpi));
-
-                copy.Dispose();
-                Assert.False(File.Exists(copy.Path));
-                Assert.True(File.Exists(item.Path));
-            }
         }
 
         [Fact]

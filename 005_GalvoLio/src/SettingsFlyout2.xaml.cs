@@ -27,7 +27,11 @@ namespace GalvoLio
             FlyoutWidth = SettingsFlyoutWidth.Narrow;
         }
 
-        public SettingsFlyoutWidth FlyoutWidth { get; set; }
+        public SettingsFlyoutWidth FlyoutWidth
+        {
+            get { return (SettingsFlyoutWidth)Width; }
+            set { Width = (double)value; }
+        }
 
         public new object Content
         {

@@ -71,8 +71,5 @@ namespace SoapScan
     }
 
     [XmlType(Namespace = "http://tempuri.org/wscn.xsd")]
-    public class CancelRequestResponseType
-    {
-        public int JobId;
-    }
+    public class CancelRequestResponseType { }
 }
