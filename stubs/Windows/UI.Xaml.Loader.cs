@@ -96,7 +96,7 @@ namespace Windows.UI.Xaml
             var binding = Regex.Match(value, @"^\{Binding (\w+), Mode=OneWay\}$");
             if (binding.Success && target is FrameworkElement bound)
             {
-                bound.Bindings.Add(new OneWayBinding(target.GetType().GetProperty(name), binding.Groups[1].Value));
+                bound.Bindings.Add(new OneWayBinding(bound, target.GetType().GetProperty(name), binding.Groups[1].Value));
                 return;
             }
             // Other namespaces (design-time, compatibility) and other markup extensions are left out.
@@ -155,7 +155,7 @@ namespace Windows.UI.Xaml
         /// <summary>Updates the bindings of the element and of the elements within it that have no DataContext of their own.</summary>
         static void Bind(object element)
         {
-            if (element is FrameworkElement fe) fe.Bindings.ForEach(b => b.Update(fe));
+            if (element is FrameworkElement fe) fe.Bindings.ForEach(b => b.Update());
             foreach (var child in Children(element).Where(c => (c as FrameworkElement)?.DataContext == null)) Bind(child);
         }
     }
@@ -166,19 +166,18 @@ namespace Windows.UI.Xaml
     /// </summary>
     sealed class OneWayBinding
     {
+        readonly FrameworkElement _target;
         readonly PropertyInfo _property;
         readonly string _path;
-        FrameworkElement _target;
         object _source;
 
-        internal OneWayBinding(PropertyInfo property, string path) { _property = property; _path = path; }
+        internal OneWayBinding(FrameworkElement target, PropertyInfo property, string path) { _target = target; _property = property; _path = path; }
 
-        internal void Update(FrameworkElement target)
+        internal void Update()
         {
             if (_source is INotifyPropertyChanged old) old.PropertyChanged -= OnSourceChanged;
-            _target = target;
             _source = null;
-            for (var element = target; element != null && _source == null; element = element.Parent as FrameworkElement)
+            for (var element = _target; element != null && _source == null; element = element.Parent as FrameworkElement)
                 _source = element.DataContext;
             if (_source is INotifyPropertyChanged source) source.PropertyChanged += OnSourceChanged;
             if (_source != null) Set();
