@@ -178,6 +178,10 @@ namespace Tests
                 photo.RestoreDefaults();
                 Assert.Equal("Default settings", photo.CustomOrDefault);
                 Assert.Equal((ScanSource.Glass, 200, ScanDataType.Color), (photo.Source.Item1, photo.Resolution, photo.DataType.Item1));
+
+                // The resolution that the feeder clamped stays after a restart, back on the glass.
+                doc.Source = Pick(doc.SourceCollection, ScanSource.Glass);
+                Assert.Equal(300, home.Launch().DocumentScanSettings.Resolution);
             }
         }
 
@@ -206,6 +210,12 @@ namespace Tests
                 pref = home.Launch().AppPreferences;
                 Assert.Equal(("Invoice", "Holiday", docs, photos), (pref.DocBaseFilename, pref.PhotoBaseFilename, pref.DefaultDocFolder.Path, pref.DefaultPhotoFolder.Path));
                 Assert.Equal((false, false, false, true), (pref.RemoveAfterSave, pref.ShowUnsavedItemsPrompt, pref.AlwaysPromptOnFileSave, pref.WSScanOnly));
+
+                // A saved folder that is gone leaves that folder unset; the app still starts.
+                Directory.Delete(docs);
+                pref = home.Launch().AppPreferences;
+                Assert.Null(pref.DefaultDocFolder);
+                Assert.Equal(photos, pref.DefaultPhotoFolder.Path);
             }
         }
     }

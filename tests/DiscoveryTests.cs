@@ -115,6 +115,28 @@ public class DiscoveryTests
     }
 
     [Fact]
+    public async Task Metadata_TakesNamesAsTheyAreAndAScannerWithoutOne()
+    {
+        // A brace in the friendly name is text, not a format item.
+        var o = new Options { Name = "Scanner {1}" };
+        using (var dev = StartDevice(o))
+        {
+            var t = new WSTransferDevice(apiHelper);
+            await t.GetMetadata(o.Uuid, "http://" + dev.HttpAddress + Discovery.MetadataPath);
+            Assert.Equal(o.Name, t.FriendlyName);
+            Assert.Equal("SN0001", t.SerialNumber);
+        }
+
+        // No friendly name and no model: the scanner is still found, without a name.
+        using (var dev = StartDevice(new Options { Name = "" }))
+        {
+            var d = await Server(true).SearchByAddress(dev.HttpAddress, 5000);
+            Assert.Equal(new[] { T.WSScan }, d.DeviceTypes);
+            Assert.Null(d.Name);
+        }
+    }
+
+    [Fact]
     public async Task WSScanOnly_KeepsRESTScanOffInSearchAndRefresh()
     {
         var o = new Options();

@@ -54,6 +54,8 @@ namespace Tests
         {
             using (var d = Start())
             {
+                // The device is busy with the job while its page is not ready yet: the scan waits for it.
+                Ledm(d).NotReadyReads = 2;
                 var (items, status) = await Scan(ScanSource.Glass, ScanPageSize.FourBySix, 150, ScanDataType.Color, ScanPreset.Photo);
                 Assert.Equal(ScanStatus.OK, status);
                 // 4x6 in at 150 dpi; the glass sends the height at the end of the image (DNL), which the scan patches in.
@@ -113,7 +115,20 @@ namespace Tests
                 ledm.ScanBase = "/Scan/";
                 Assert.Equal(ScanStatus.OK, await (await Rest()).GetScanStatus());
                 Assert.Contains("GET /Scan/ScanCaps", ledm.Requests);
+                // A discovery tree request that gets no reply in time falls back the same way.
+                ledm.DiscoveryTree = true;
+                ledm.DiscoveryTreeDelay = 3000;
+                Assert.Equal(ScanStatus.OK, (await RESTScanner.FromIPAddress("127.0.0.1", new APIHelper.APIHelper { StandardTimeout = 1000 })).Item2);
             }
+        }
+
+        [Fact]
+        public void ScanRegionsAreRead()
+        {
+            var serializer = new System.Xml.Serialization.XmlSerializer(typeof(LEDM.ScanRegions));
+            var regions = (LEDM.ScanRegions)serializer.Deserialize(new System.IO.StringReader("<ScanRegions xmlns='http://www.pwg.org/schemas/2010/12/sm'>" +
+                "<ScanRegion Extra='1'><Height>3300</Height><Width>2550</Width></ScanRegion></ScanRegions>"));
+            Assert.Equal((3300, 2550, "Extra"), (regions.ScanRegion[0].Height, regions.ScanRegion[0].Width, regions.ScanRegion[0].AnyAttr[0].Name));
         }
 
         [Fact]

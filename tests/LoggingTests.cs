@@ -59,6 +59,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ArgumentsWithBracesReachTheLog()
+        {
+            InFreshHome(pictures =>
+            {
+                File.WriteAllText(Path.Combine(pictures, "braces.log"), "");
+                Logging.logFile = "braces";
+                using (new Logging(this, "{0}", "Work", "{x}")) { }
+                Assert.Contains("Work\t{x}", File.ReadAllText(Path.Combine(pictures, "braces.log")));
+            });
+        }
+
+        [Fact]
         public void UnreadableOptionsAreRewrittenAndHttpSwitchAddsHeaders()
         {
             InFreshHome(pictures =>

@@ -111,6 +111,7 @@ namespace Tests
                     Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
                     Assert.Equal("nothing here", reader.ReadToEnd());
                 }
+                Assert.Null(new APIHelper.WebExceptionImpl("no response").Response);
                 await serving.WaitAsync(Wait);
             }
         }

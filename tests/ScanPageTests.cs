@@ -206,6 +206,13 @@ public class ScanPageTests : IDisposable
         Assert.NotSame(vm, restored);
         Assert.Equal(items, restored.ScannedItems.Select(i => (i.Guid, i.Path, i.PixelWidth)));
         Assert.All(items, i => Assert.True(File.Exists(i.Path)));
+
+        // An item whose file is gone is left out; the ones after it still come back.
+        File.Delete(items[0].Path);
+        Application.Suspend();
+        Start();
+        restored = (ScanPageViewModel)Assert.IsType<ScannedItemsPage>(Page).DataContext;
+        Assert.Equal(items.Skip(1), restored.ScannedItems.Select(i => (i.Guid, i.Path, i.PixelWidth)));
     }
 
     [Fact]

@@ -121,6 +121,44 @@ namespace Tests
         }
 
         [Fact]
+        public async Task AJobAfterAnotherStartsAfresh()
+        {
+            Environment.SetEnvironmentVariable(Feeder, null);
+            var api = StartApp();
+            var device = new WIADiscoveredDevice { ID = await LocalScannerId(), Name = "local" };
+            device.DeviceTypes.Add(DiscoveredDevice.DeviceType.WIA);
+
+            // The same Scanner counts each job's pages on their own: two sheets each time.
+            var scanner = new Scanner(api, new StringResourceLoader(new ResourceLoader()), device);
+            string last = null;
+            scanner.StatusChanged += (s, status) => last = status;
+            var settings = new UserScanSettings(ScanDataType.Color, ScanSource.AdfIfLoaded, ScanPageSize.Letter, ScanAdfOption.Simplex, 200,
+                ScanFileType.Jpg, ScanCompression.Medium, ScanPreset.Document);
+            for (int job = 0; job < 2; job++)
+            {
+                Task<bool> scan = null;
+                await api.RunAsync(() => scan = scanner.PerformScan(settings, ScanPreset.Document));
+                Assert.True(await scan);
+                Assert.Equal("Scan complete. Pages scanned: 2.", last);
+            }
+
+            // The same local scanner scans both sides of the two sheets, then one side once
+            // simplex is asked for.
+            var wia = (IWIAScanner)(await WIAScanner.FromID(device.ID, api)).Item1;
+            int pages = 0;
+            wia.PageAdded += (s, file) => pages++;
+            foreach (var (mode, expected) in new[] { (AdfDuplexType.duplexMechanical, 4), (AdfDuplexType.simplex, 2) })
+            {
+                pages = 0;
+                var parameters = new ScannerParameters { Source = InputSource.Adf, Width = 2550, Height = 3300, AdfMode = mode };
+                parameters.Resolution = new Res { x = 200, y = 200 };
+                Assert.Equal(ScanStatus.OK, await wia.SetScannerParameters(parameters));
+                Assert.Equal(ScanStatus.OK, await wia.ScanToFolderAsync(ApplicationData.Current.TemporaryFolder));
+                Assert.Equal(expected, pages);
+            }
+        }
+
+        [Fact]
         public async Task CapabilitiesListTheResolutionsTheDeviceAccepts()
         {
             var (scanner, status) = await WIAScanner.FromID(await LocalScannerId(), new APIHelper.APIHelper());

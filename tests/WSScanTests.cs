@@ -107,6 +107,20 @@ namespace Tests
                 Assert.Equal("Photo", (string)run.Ticket("ContentType"));
                 Assert.Contains(string.Format(Loader.LoadString("ScanningPage"), "1", Loader.LoadString("Flatbed")), run.Status);
                 Assert.Equal(Done(ScanStatus.OK, 1), run.Status.Last());
+
+                // The image reply's boundary may come unquoted.
+                run.Ws.QuotedBoundary = false;
+                await Scan(run, ScanDataType.Color, ScanSource.Glass, ScanPageSize.FourBySix, ScanAdfOption.Simplex, 200, ScanPreset.Photo);
+                Assert.Equal(2, run.Items.Count);
+                Assert.Equal((800, 1200, 200), JpegSize(run.Items.Last()));
+
+                // A destination folder that is gone fails the scan.
+                string gone = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "galvolio-" + Guid.NewGuid().ToString("N"))).FullName;
+                run.Scanner.DestinationFolder = await Windows.Storage.StorageFolder.GetFolderFromPathAsync(gone);
+                System.IO.Directory.Delete(gone);
+                await Scan(run, ScanDataType.Color, ScanSource.Glass, ScanPageSize.FourBySix, ScanAdfOption.Simplex, 200, ScanPreset.Photo);
+                Assert.Equal(ScanStatus.GeneralFailure, run.Scanner.GetLastStatus);
+                Assert.Equal(2, run.Items.Count);
             }
         }
 
@@ -167,6 +181,10 @@ namespace Tests
                 Assert.Equal(90, (int)run.Ticket("CompressionQualityFactor"));
                 Assert.Equal((1500, 2100, 300), JpegSize(run.Items.Single()));
                 Assert.False(Look(run.Items.Single()).color);
+
+                // A colour scan after it stays in colour.
+                await Scan(run, ScanDataType.Color, ScanSource.Glass, ScanPageSize.FiveBySeven, ScanAdfOption.Simplex, 300, ScanPreset.Photo);
+                Assert.True(Look(run.Items.Last()).color);
             }
         }
 

@@ -116,9 +116,10 @@ namespace APIHelper
         /// Messages that arrive while nobody is subscribed are dropped without being wrapped.
         /// </summary>
         private void DatagramSocketMessageReceivedCallback(DatagramSocket socket, DatagramSocketMessageReceivedEventArgs args) {
-            if (MessageReceivedHandler != null) {
+            var handler = MessageReceivedHandler;
+            if (handler != null) {
                 DatagramSocketMessageReceivedEventArgsImpl nargs = new DatagramSocketMessageReceivedEventArgsImpl(args);
-                MessageReceivedHandler(this, nargs);
+                handler(this, nargs);
             }
         }
 

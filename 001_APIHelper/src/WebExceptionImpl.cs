@@ -42,7 +42,7 @@ namespace APIHelper
         {
             get
             {
-                if (backingfield.Response == null)
+                if (backingfield == null || backingfield.Response == null)
                     return null;
                 
                 return new WebResponseImpl(backingfield.Response as HttpWebResponse);

@@ -115,10 +115,10 @@ namespace WelreVik
                                 }
                                 if (!validOptions)
                                 {
-                                    // Rewriting from position 0 replaces the invalid content only
-                                    // up to the length of the new XML. Bytes beyond that length
-                                    // stay in the file.
+                                    // The file is emptied first, so no bytes of the invalid
+                                    // content stay beyond the length of the new XML.
                                     stream.Seek(0);
+                                    stream.Size = 0;
                                     DataWriter dataWriter = new DataWriter(stream);
                                     dataWriter.WriteBytes(DataSerializer<LogSwitches>.Serialize(switches_));
                                     await dataWriter.StoreAsync();
@@ -226,8 +226,8 @@ namespace WelreVik
 
         public static void WriteHttpContent(String content)
         {
-            // Body logging depends only on the HTTP switch.
-            if (switches_.HttpLoggingEnabled)
+            // Body logging also depends on the HTTP switch.
+            if (IsLoggingEnabled_ && switches_.HttpLoggingEnabled)
             {
                 String message = FormatLogHeader() + FormatIndent(indent[Environment.CurrentManagedThreadId]) + "  " + content + "\r\n";
                 lock (queuelock)
@@ -250,14 +250,16 @@ namespace WelreVik
         {
             if (IsLoggingEnabled_)
             {
+                bool pending;
                 lock (queuelock)
                 {
-                    if (logQueue.Count > 0)
-                    {
-                        // WriteLine is called while queuelock is held. Because queuelock is
-                        // re-entrant, this only blocks if the drain runs on another thread.
-                        WriteLine();
-                    }
+                    pending = logQueue.Count > 0;
+                }
+                // WriteLine is called after queuelock is released: its drain runs on another
+                // thread and takes queuelock itself.
+                if (pending)
+                {
+                    WriteLine();
                 }
             }
         }
@@ -360,12 +362,12 @@ namespace WelreVik
                 // go one level deeper until Dispose decrements the counter.
                 ind_ = indent[tid_]++;
                 // line_ keeps a {0} placeholder so the same text can be formatted with "(->)" on
-                // entry and "(<-)" on exit.
+                // entry and "(<-)" on exit; braces of the logged text are doubled for that.
                 line_ = "{0}\t";
                 line_ += FormatIndent(ind_);
                 if (caller != null)
                     line_ += caller.GetType().FullName + ".";
-                line_ += method + "\t" + String.Format(format, args) + "\r\n";
+                line_ += (method + "\t" + String.Format(format, args)).Replace("{", "{{").Replace("}", "}}") + "\r\n";
                 lock (queuelock)
                 {
                     logQueue.Enqueue(FormatLogHeader() + String.Format(line_, "(->)"));
@@ -445,15 +447,21 @@ namespace WelreVik
                 {
                     // The first lookup for a thread id registers it with depth 0, so any thread
                     // can log without prior setup.
-                    if (!ind_.ContainsKey(id))
+                    lock (ind_)
                     {
-                        ind_.Add(id, 0);
+                        if (!ind_.ContainsKey(id))
+                        {
+                            ind_.Add(id, 0);
+                        }
+                        return ind_[id];
                     }
-                    return ind_[id];
                 }
                 set
                 {
-                    ind_[id] = value;
+                    lock (ind_)
+                    {
+                        ind_[id] = value;
+                    }
                 }
             }
         }

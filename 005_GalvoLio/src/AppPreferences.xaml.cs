@@ -130,9 +130,12 @@ namespace GalvoLio
                     SuggestedStartLocation = startLocation,
                     CommitButtonText = App.LoadString("FolderPickerButtonCaption"),
                     ViewMode = PickerViewMode.List,
-                    FileTypeFilter = { ".pdf" },
                     SettingsIdentifier = settingsId,
                 };
+                foreach (string fileType in filter)
+                {
+                    folderPicker.FileTypeFilter.Add(fileType);
+                }
                 // PickSingleFolderAsync returns null when the user cancels.
                 folder = await folderPicker.PickSingleFolderAsync();
             }

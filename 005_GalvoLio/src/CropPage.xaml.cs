@@ -177,9 +177,11 @@ namespace GalvoLio
             // Only the image header is read here, to get the oriented pixel size used to map
             // between view and original coordinates.
             var photo = await StorageFile.GetFileFromPathAsync(_item.Path);
-            IRandomAccessStream fileStream = await photo.OpenReadAsync();
-            var decoder = await BitmapDecoder.CreateAsync(fileStream);
-            _originalSize = new Size(decoder.OrientedPixelWidth, decoder.OrientedPixelHeight);
+            using (IRandomAccessStream fileStream = await photo.OpenReadAsync())
+            {
+                var decoder = await BitmapDecoder.CreateAsync(fileStream);
+                _originalSize = new Size(decoder.OrientedPixelWidth, decoder.OrientedPixelHeight);
+            }
         }
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs args)

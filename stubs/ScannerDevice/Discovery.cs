@@ -13,7 +13,8 @@ namespace ScannerDevice
     /// <summary>
     /// Answers a WS-Discovery Probe or Resolve on 127.0.0.1:3702 with a match sent back to the
     /// sender (twice, as SOAP-over-UDP repeats unicast messages), a Probe posted to the directed
-    /// probe endpoint, and the WS-Transfer Get of the device metadata.
+    /// probe endpoint, and the WS-Transfer Get of the device metadata. An empty name leaves the
+    /// model out of the vendor extension and the friendly name out of the metadata.
     /// </summary>
     public class Discovery : IService
     {
@@ -126,7 +127,7 @@ namespace ScannerDevice
                 "<wsd:Types>" + Types + "</wsd:Types><wsd:XAddrs>" + Base + MetadataPath + "</wsd:XAddrs>" +
                 "<wsd:MetadataVersion>1</wsd:MetadataVersion>" +
                 "<hpd:VendorExtension><hpd:IPv4Address>127.0.0.1</hpd:IPv4Address>" +
-                "<hpd:DeviceId>MFG:Stand-in;MDL:" + SecurityElement.Escape(O.Name) + ";CLS:SCANNER;</hpd:DeviceId>" +
+                "<hpd:DeviceId>MFG:Stand-in;" + (O.Name == "" ? "" : "MDL:" + SecurityElement.Escape(O.Name) + ";") + "CLS:SCANNER;</hpd:DeviceId>" +
                 "<hpd:Hostname>localhost</hpd:Hostname><hpd:Services>" + services + "</hpd:Services></hpd:VendorExtension>";
         }
 
@@ -140,7 +141,7 @@ namespace ScannerDevice
                 "<wsdp:Types>sca:ScannerServiceType</wsdp:Types><wsdp:ServiceId>urn:uuid:scan</wsdp:ServiceId></wsdp:Hosted>";
             return Envelope(msg, "http://schemas.xmlsoap.org/ws/2004/09/transfer/GetResponse",
                 "<mex:Metadata><mex:MetadataSection Dialect=\"" + dp + "ThisDevice\"><wsdp:ThisDevice>" +
-                "<wsdp:FriendlyName xml:lang=\"en\">" + SecurityElement.Escape(O.Name) + "</wsdp:FriendlyName>" +
+                (O.Name == "" ? "" : "<wsdp:FriendlyName xml:lang=\"en\">" + SecurityElement.Escape(O.Name) + "</wsdp:FriendlyName>") +
                 "<wsdp:FirmwareVersion>1.0</wsdp:FirmwareVersion><wsdp:SerialNumber>SN0001</wsdp:SerialNumber></wsdp:ThisDevice></mex:MetadataSection>" +
                 "<mex:MetadataSection Dialect=\"" + dp + "Relationship\"><wsdp:Relationship Type=\"" + dp + "host\">" +
                 "<wsdp:Host><wsa:EndpointReference><wsa:Address>" + O.Uuid + "</wsa:Address></wsa:EndpointReference>" +

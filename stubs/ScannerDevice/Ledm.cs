@@ -31,6 +31,8 @@ namespace ScannerDevice
 
         /// <summary>Whether the discovery tree is served (without it the program uses its default paths).</summary>
         public bool DiscoveryTree = true;
+        /// <summary>Milliseconds the discovery tree is held back before it is served (0: none).</summary>
+        public int DiscoveryTreeDelay;
         /// <summary>Where the manifest puts the scan resources.</summary>
         public string ScanBase = "/Scan/";
         /// <summary>Page images are sent gzip-encoded.</summary>
@@ -39,6 +41,8 @@ namespace ScannerDevice
         public string IOConfigPath = "/DevMgmt/IOConfigDyn.xml";
         /// <summary>A feeder page that jams (0: none): the device cancels the job and reports the jam.</summary>
         public int JamAtPage;
+        /// <summary>Reads of a job that find its first page not ready yet (no PreScanPage).</summary>
+        public int NotReadyReads;
         /// <summary>A device state to report instead of the computed one (e.g. "AdfError" with "Jammed").</summary>
         public string ScannerState, AdfState;
         bool jammed;
@@ -47,7 +51,7 @@ namespace ScannerDevice
 
         class Job
         {
-            public int Id, Pages, Page = 1, X, Y, W, H, Res, Q;
+            public int Id, Pages, Page = 1, X, Y, W, H, Res, Q, Reads;
             public bool Adf, Color, Duplex;
             public string State = "Processing";
         }
@@ -61,6 +65,8 @@ namespace ScannerDevice
         public bool Handle(HttpListenerContext ctx, string body)
         {
             string path = ctx.Request.Url.AbsolutePath, method = ctx.Request.HttpMethod;
+            if (method == "GET" && path == "/DevMgmt/DiscoveryTree.xml")
+                System.Threading.Thread.Sleep(DiscoveryTreeDelay);
             lock (jobs)
             {
                 Requests.Add(method + " " + path);
@@ -185,7 +191,7 @@ namespace ScannerDevice
                 if (job.Page > 1 || job.Pages == 0)
                     scanJob.Add(new XElement(S + "PostScanPage", new XElement(S + "PageNumber", Math.Max(1, job.Page - 1)),
                         new XElement(S + "PageState", job.Pages == 0 || jammed ? "CanceledByDevice" : "UploadCompleted"), new XElement(S + "TotalLines", job.H * job.Res / 300)));
-                if (job.State == "Processing")
+                if (job.State == "Processing" && job.Reads++ >= NotReadyReads)
                     scanJob.Add(new XElement(S + "PreScanPage", new XElement(S + "PageNumber", job.Page), new XElement(S + "PageState", "ReadyToUpload"),
                         new XElement(S + "BinaryURL", "/Jobs/JobList/" + job.Id + "/Pages/" + job.Page)));
                 return Xml(ctx, 200, new XElement(J + "Job", new XAttribute(XNamespace.Xmlns + "j", J),

@@ -38,6 +38,9 @@ namespace ScannerDevice
         /// <summary>Above this resolution the device scans only grey or black and white: a colour
         /// ticket asking more is corrected down to it (0: no such limit).</summary>
         public int ColorMaxDpi;
+        /// <summary>The image reply's boundary parameter is quoted (as a boundary with ':' must be);
+        /// false sends a plain token boundary unquoted.</summary>
+        public bool QuotedBoundary = true;
         /// <summary>The ticket of each job created, and the ids of the jobs cancelled.</summary>
         public readonly List<XElement> Tickets = new List<XElement>();
         public readonly List<int> Canceled = new List<int>();
@@ -207,7 +210,7 @@ namespace ScannerDevice
             job.Sent++;
             if (!job.Adf) jobs.Remove(id);
 
-            string boundary = "uuid:" + Guid.NewGuid();
+            string boundary = (QuotedBoundary ? "uuid:" : "uuid-") + Guid.NewGuid(), q = QuotedBoundary ? "\"" : "";
             var body = new MemoryStream();
             void Write(string s) { byte[] b = Encoding.UTF8.GetBytes(s); body.Write(b, 0, b.Length); }
             Write("--" + boundary + "\r\nContent-Type: application/xop+xml; charset=UTF-8; type=\"application/soap+xml\"\r\n" +
@@ -217,8 +220,8 @@ namespace ScannerDevice
                 "\r\n--" + boundary + "\r\nContent-Type: application/binary\r\nContent-Transfer-Encoding: binary\r\nContent-ID: <image@scanner>\r\n\r\n");
             body.Write(image, 0, image.Length);
             Write("\r\n--" + boundary + "--\r\n");
-            Device.Reply(ctx, 200, "multipart/related; type=\"application/xop+xml\"; boundary=\"" + boundary +
-                "\"; start=\"<root@scanner>\"; start-info=\"application/soap+xml\"", body.ToArray());
+            Device.Reply(ctx, 200, "multipart/related; type=\"application/xop+xml\"; boundary=" + q + boundary + q +
+                "; start=\"<root@scanner>\"; start-info=\"application/soap+xml\"", body.ToArray());
         }
 
         /// <summary>The JPEG turned by 180 degrees, with the same resolution.</summary>

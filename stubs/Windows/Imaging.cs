@@ -47,11 +47,13 @@ namespace Windows.Graphics.Imaging
         public byte[] DetachPixelData() { var p = _pixels; _pixels = null; return p; }
     }
 
+    /// <summary>The EXIF orientations that turn the image (3, 6, 8) are applied where asked; mirrored ones are not.</summary>
     public sealed partial class BitmapDecoder
     {
         internal readonly byte[] Data;
         internal readonly SKEncodedImageFormat Format;
         readonly SKImageInfo _info;
+        readonly BitmapRotation _orientation;
 
         BitmapDecoder(byte[] data)
         {
@@ -59,6 +61,9 @@ namespace Windows.Graphics.Imaging
             {
                 if (codec == null) throw new ArgumentException("The component cannot be found: not an image");
                 Data = data; Format = codec.EncodedFormat; _info = codec.Info;
+                _orientation = codec.EncodedOrigin == SKEncodedOrigin.RightTop ? BitmapRotation.Clockwise90Degrees
+                    : codec.EncodedOrigin == SKEncodedOrigin.BottomRight ? BitmapRotation.Clockwise180Degrees
+                    : codec.EncodedOrigin == SKEncodedOrigin.LeftBottom ? BitmapRotation.Clockwise270Degrees : BitmapRotation.None;
             }
             (DpiX, DpiY) = Imaging.Density(data);
         }
@@ -75,8 +80,9 @@ namespace Windows.Graphics.Imaging
 
         public uint PixelWidth => (uint)_info.Width;
         public uint PixelHeight => (uint)_info.Height;
-        public uint OrientedPixelWidth => PixelWidth;
-        public uint OrientedPixelHeight => PixelHeight;
+        bool Turned => _orientation == BitmapRotation.Clockwise90Degrees || _orientation == BitmapRotation.Clockwise270Degrees;
+        public uint OrientedPixelWidth => Turned ? PixelHeight : PixelWidth;
+        public uint OrientedPixelHeight => Turned ? PixelWidth : PixelHeight;
         public double DpiX { get; }
         public double DpiY { get; }
         public BitmapPixelFormat BitmapPixelFormat => _info.ColorType == SKColorType.Gray8 ? BitmapPixelFormat.Gray8 : BitmapPixelFormat.Bgra8;
@@ -90,7 +96,9 @@ namespace Windows.Graphics.Imaging
         public IAsyncOperation<PixelDataProvider> GetPixelDataAsync(BitmapPixelFormat pixelFormat, BitmapAlphaMode alphaMode, BitmapTransform transform,
             ExifOrientationMode exifOrientationMode, ColorManagementMode colorManagementMode) => AsyncInfo.Now(() =>
         {
-            using (var bmp = Imaging.Apply(Decode(), transform))
+            var oriented = exifOrientationMode == ExifOrientationMode.RespectExifOrientation
+                ? Imaging.Apply(Decode(), new BitmapTransform { Rotation = _orientation }) : Decode();
+            using (var bmp = Imaging.Apply(oriented, transform))
             using (var conv = bmp.Copy(Imaging.ColorType(pixelFormat)))
                 return new PixelDataProvider(conv.Bytes);
         });

@@ -176,9 +176,7 @@ namespace GalvoLio
                     var response = await LEDMRequest("GET", "/DevMgmt/DiscoveryTree.xml", null, null, timeout);
                     using (response)
                     {
-                        // A null response (no reply at all) throws here rather than returning
-                        // null.
-                        if (response.StatusCode == HttpStatusCode.OK)
+                        if (response != null && response.StatusCode == HttpStatusCode.OK)
                         {
                             // Parse the response as an instance of the DiscoveryTree class
                             Stream respStream = response.GetResponseStream();

@@ -420,10 +420,10 @@ namespace GalvoLio
                             {
                                 break;
                             }
-                            // While processing, a device status of ScanInUse counts as a failure
-                            // here, because only OK and MorePagesAvailable keep polling.
+                            // While processing, a device that is idle or busy (ScanInUse) keeps
+                            // polling; any other device status ends the scan.
                             ScanStatus status2 = await GetScanStatus();
-                            if(status2 != ScanStatus.OK && status2 != ScanStatus.MorePagesAvailable)
+                            if(status2 != ScanStatus.OK && status2 != ScanStatus.MorePagesAvailable && status2 != ScanStatus.ScanInUse)
                             {
                                 return status2;
                             }
@@ -461,6 +461,7 @@ namespace GalvoLio
                             job = (LEDM.Job)await PerformLEDM("GET", typeof(LEDM.Job), null, null, null, null, _jobId, apiHelper_.StandardTimeout);
                             if (job != null && job.JobState == LEDM.JobJobState.Canceled)
                             {
+                                stream.Dispose();
                                 return ScanStatus.Canceled;
                             }
                             using (Stream stream2 = await outputFile.OpenStreamForWriteAsync())

@@ -262,6 +262,7 @@ namespace GalvoLio
                 {
                     device.ColorGray = caps.dataTypes[0];
                 }
+                _convertToGray = false;
                 // special case, for worthless hardware
                 if (device.ColorGray == DataType.Gray
                     && !caps.dataTypes.Contains(DataType.Gray))
@@ -298,7 +299,7 @@ namespace GalvoLio
             {
                 if (resList[i].x < r
                     && resList[i + 1].x > r)
-                    return resList[i + 1].x;
+                    return (r - resList[i].x < resList[i + 1].x - r) ? resList[i].x : resList[i + 1].x;
             }
             return r;
         }
@@ -339,6 +340,7 @@ namespace GalvoLio
             using (new Logging(this))
             {
                 var successfulScan = false;
+                _pageCount = 1;
                 StatusUpdate(String.Format(_resLoader.LoadString("ConnectingTo"), _device.Name, _device.Address));
                 try
                 {
@@ -460,6 +462,8 @@ namespace GalvoLio
                 catch (Exception e)
                 {
                     Logging.WriteException(e);
+                    _scanstatus = ScanStatus.GeneralFailure;
+                    _scan = null;
                 }
                 // A cancel that arrives after the device already reported OK is still shown to the
                 // client as Canceled.
@@ -469,8 +473,7 @@ namespace GalvoLio
 
                 ScanStatusUpdate(_scanstatus, _pageCount);
                 // The cancel flag is cleared only here, so a CancelScan issued between jobs stops
-                // the next PerformScan before it scans. _pageCount is never reset, so page
-                // numbering continues into later calls.
+                // the next PerformScan before it scans.
                 _cancelSet = false;
                 return successfulScan;
             }

@@ -77,10 +77,14 @@ namespace GalvoLio
                     _imageScanner = imageScanner;
 
                     // Capabilities are read only when a device was actually loaded, so _scanCaps
-                    // stays at its defaults otherwise.
+                    // stays at its defaults otherwise. A lookup that finds no device is unreachable.
                     if (_imageScanner != null)
                     {
                         GetCapabilities();
+                    }
+                    else if (status == ScanStatus.OK)
+                    {
+                        status = ScanStatus.ScanUnreachable;
                     }
                     return status;
                 }
@@ -224,11 +228,13 @@ namespace GalvoLio
                     _imageScanner.FeederConfiguration.PageSize = PrintMediaSize.PrinterCustom;
 
                     _imageScanner.FeederConfiguration.SelectedScanRegion = rect;
-                    // Duplex is only switched on here and never switched off. It stays on from an
-                    // earlier call if a later one asks for simplex.
                     if (settings.AdfMode == AdfDuplexType.duplexMechanical || settings.AdfMode == AdfDuplexType.eDuplex)
                     {
                         _imageScanner.FeederConfiguration.Duplex = true;
+                    }
+                    else
+                    {
+                        _imageScanner.FeederConfiguration.Duplex = false;
                     }
                 }
                 _settings = settings;
@@ -322,7 +328,8 @@ namespace GalvoLio
                         if (_pageScanned)
                         {
                             _pageScanned = false;
-                            return ScanStatus.OK;
+                            _status = ScanStatus.OK;
+                            return _status;
                         }
                     }
 
@@ -468,9 +475,10 @@ namespace GalvoLio
                             if (status == ImageTools.ImageConvertStatus.OutOfMemory)
                             {
                                 _status = ScanStatus.OutOfMemoryError;
-                                // Lowering the expected count for a dropped page keeps the wait
-                                // loops in ScanAsync from spinning forever.
-                                _pageCount--;
+                                // Lowering the expected count by this page and the ones left
+                                // unprocessed keeps the wait loops in ScanAsync from spinning
+                                // forever.
+                                _pageCount -= files.Count - lp;
                                 return;
                             }
                             _pageCount--;

@@ -608,15 +608,15 @@ namespace GalvoLio
                         {
                             string contentTypeString = response.Headers["Content-Type"];
                             // The multipart boundary is read from the Content-Type header: the
-                            // text after "boundary" is split on quote characters, and element 1 is
-                            // the quoted value. "--" is then prepended, which is how each boundary
-                            // line appears in the body.
-                            string boundaryString = contentTypeString.Substring(contentTypeString.IndexOf("boundary"));
-                            string[] boundarySplitString = boundaryString.Split(string.Format("\"").ToCharArray());
+                            // text after "boundary=" up to the next ';', quoted or not, is the
+                            // value. "--" is then prepended, which is how each boundary line
+                            // appears in the body. A header without a boundary leaves img unset.
+                            int boundaryIndex = contentTypeString.IndexOf("boundary=");
+                            string[] boundarySplitString = boundaryIndex < 0 ? new string[0] : contentTypeString.Substring(boundaryIndex + "boundary=".Length).Split(';');
 
-                            if (boundarySplitString.Count() > 1)
+                            if (boundarySplitString.Count() > 0)
                             {
-                                byte[] header = Encoding.UTF8.GetBytes("--" + boundarySplitString[1].Trim(string.Format("\"").ToCharArray()));
+                                byte[] header = Encoding.UTF8.GetBytes("--" + boundarySplitString[0].Trim(string.Format(" \"").ToCharArray()));
                                 byte[] data = new byte[1024];
 
                                 using (Stream stream = response.GetResponseStream())

@@ -30,6 +30,6 @@ namespace LEDM
         public XElement[] Any;
         
         [System.Xml.Serialization.XmlAnyAttributeAttribute()]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
 }

@@ -355,12 +355,8 @@ namespace LEDM
 
         [XmlAnyElementAttribute()]
         public System.Xml.Linq.XElement[] Any;
-        /// <summary>
-        /// This field is typed as an attribute class, not XmlAttribute[], which XmlAnyAttribute
-        /// normally expects. Keep that in mind before building a serializer for this type.
-        /// </summary>
         [XmlAnyAttributeAttribute]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
 
     [XmlTypeAttribute(Namespace = @"http://www.pwg.org/schemas/2010/12/sm")]
@@ -392,7 +388,7 @@ namespace LEDM
         [XmlIgnoreAttribute]
         public bool MustHonorSpecified;
         [XmlAnyAttributeAttribute]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
 
     [XmlTypeAttribute(Namespace = @"http://www.pwg.org/schemas/2010/12/sm")]
@@ -427,7 +423,7 @@ namespace LEDM
         [XmlAnyElementAttribute()]
         public System.Xml.Linq.XElement[] Any;
         [XmlAnyAttributeAttribute]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
 
     [XmlTypeAttribute(AnonymousType = true, Namespace = @"http://www.pwg.org/schemas/2010/12/sm")]
@@ -488,7 +484,7 @@ namespace LEDM
 
         public int Upperbound;
         [XmlAnyAttributeAttribute]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
 
     [XmlTypeAttribute(Namespace = @"http://www.pwg.org/schemas/2010/12/sm")]
@@ -516,7 +512,7 @@ namespace LEDM
 
         public string DocumentNaturalLanguage;
         [XmlAnyAttributeAttribute]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
 
     [XmlTypeAttribute(Namespace = @"http://www.pwg.org/schemas/2010/12/sm")]
@@ -527,7 +523,7 @@ namespace LEDM
         [XmlElementAttribute("DocumentFormatDetails")]
         public DocumentFormatDetailsType[] DocumentFormatDetails;
         [XmlAnyAttributeAttribute]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
 
     [XmlTypeAttribute(Namespace = @"http://www.pwg.org/schemas/2010/12/sm")]

@@ -53,7 +53,7 @@ namespace LEDM {
         public bool MustHonorSpecified;
 
         [System.Xml.Serialization.XmlAnyAttributeAttribute()]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
@@ -75,7 +75,7 @@ namespace LEDM {
         public System.Xml.Linq.XElement[] Any;
 
         [System.Xml.Serialization.XmlAnyAttributeAttribute()]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
@@ -87,7 +87,7 @@ namespace LEDM {
         public string[] Finishing;
 
         [System.Xml.Serialization.XmlAnyAttributeAttribute()]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -187,7 +187,7 @@ namespace LEDM {
         public System.Xml.Linq.XElement[] Any;
 
         [System.Xml.Serialization.XmlAnyAttributeAttribute()]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
@@ -214,7 +214,7 @@ namespace LEDM {
         public System.Xml.Linq.XElement[] Any;
 
         [System.Xml.Serialization.XmlAnyAttributeAttribute()]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
@@ -265,7 +265,7 @@ namespace LEDM {
         public System.Xml.Linq.XElement[] Any;
 
         [System.Xml.Serialization.XmlAnyAttributeAttribute()]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
@@ -402,7 +402,7 @@ namespace LEDM {
         public bool MustHonorSpecified;
 
         [System.Xml.Serialization.XmlAnyAttributeAttribute()]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
@@ -421,7 +421,7 @@ namespace LEDM {
         public System.Xml.Linq.XElement[] Any;
 
         [System.Xml.Serialization.XmlAnyAttributeAttribute()]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
@@ -506,7 +506,7 @@ namespace LEDM {
         public bool MustHonorSpecified;
 
         [System.Xml.Serialization.XmlAnyAttributeAttribute()]
-        public System.Xml.Serialization.XmlAnyElementAttribute[] AnyAttr;
+        public System.Xml.XmlAttribute[] AnyAttr;
     }
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]

@@ -69,19 +69,28 @@ namespace GalvoLio.Data {
         /// Async initializer. Tries to load the previously chosen folders for the 
         /// next time this app is used. If it can't load them, the document folder
         /// is left unset and the photo folder defaults to the Pictures library.
+        /// Their change is raised once loaded.
         /// </summary>
         private async void InitDefaultFolders() {
             // Folders are kept in the FutureAccessList instead of LocalSettings, so access to a
             // folder the user picked carries over to later runs.
-            _defaultDocFolder = StorageApplicationPermissions.FutureAccessList.ContainsItem("DefaultDocFolder")
-                                    ? await StorageApplicationPermissions.FutureAccessList.GetFolderAsync("DefaultDocFolder")
-                                    : null;
+            try {
+                _defaultDocFolder = StorageApplicationPermissions.FutureAccessList.ContainsItem("DefaultDocFolder")
+                                        ? await StorageApplicationPermissions.FutureAccessList.GetFolderAsync("DefaultDocFolder")
+                                        : null;
+            } catch (Exception) { }
 
             // The doc folder has no fallback and stays null when nothing was stored, while the
-            // photo folder falls back to the Pictures library.
-            _defaultPhotoFolder = StorageApplicationPermissions.FutureAccessList.ContainsItem("DefaultPhotoFolder")
-                                    ? await StorageApplicationPermissions.FutureAccessList.GetFolderAsync("DefaultPhotoFolder")
-                                    : KnownFolders.PicturesLibrary;
+            // photo folder falls back to the Pictures library (through its getter when the saved
+            // one cannot be opened).
+            try {
+                _defaultPhotoFolder = StorageApplicationPermissions.FutureAccessList.ContainsItem("DefaultPhotoFolder")
+                                        ? await StorageApplicationPermissions.FutureAccessList.GetFolderAsync("DefaultPhotoFolder")
+                                        : KnownFolders.PicturesLibrary;
+            } catch (Exception) { }
+
+            OnPropertyChanged("DefaultDocFolder");
+            OnPropertyChanged("DefaultPhotoFolder");
         }
 
 

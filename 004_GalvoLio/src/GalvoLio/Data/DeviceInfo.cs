@@ -41,9 +41,7 @@ namespace GalvoLio.Data  {
             set
             {
                 _isManualSearchEnabled = value;
-                // Raises the change notification with the backing field's name rather than the
-                // property's name.
-                OnPropertyChanged(() => _isManualSearchEnabled);
+                OnPropertyChanged(() => IsManualSearchEnabled);
             }
         }
 
@@ -152,8 +150,9 @@ namespace GalvoLio.Data  {
             {
                 if (value != null)
                 {
-                    // Relies on the getter having run first, since _mruDevices is only created
-                    // there; the incoming collection is copied into the existing list.
+                    // The incoming collection is copied into the existing list, created here when
+                    // the getter has not run yet.
+                    _mruDevices = _mruDevices ?? new DiscoveredDeviceList();
                     _mruDevices.Items = value.ToArray();
                     PersistMRU();
                 }
@@ -254,9 +253,8 @@ namespace GalvoLio.Data  {
 
         public void ResetAvailableDevices()
         {
-            // Replaces the collection instead of clearing it, so bindings to the old instance see
-            // no change and no notification is raised.
-            _availableDevices = new ObservableCollection<DiscoveredDevice>();
+            // Clears the same collection, so bindings to it see the change.
+            _availableDevices.Clear();
             PopulateAvailableDevices();
         }
     }

@@ -11,9 +11,6 @@ namespace GalvoLio.Data {
     /// User-settable properties of a scan
     /// </summary>
     public abstract class ScanSettings : ViewModelBase {
-        /// <summary>
-        /// The Source setter writes this field directly to clamp it, skipping persistence.
-        /// </summary>
         private int resolution;
 
         private string _basename;
@@ -238,7 +235,7 @@ namespace GalvoLio.Data {
                 if (Equals(value, source)) { return; }
 
                 // you can't use a glass with the adf
-                ResolutionCollection = value.Item1 == ScanSource.ADF
+                ResolutionCollection = value.Item1 == ScanSource.AdfIfLoaded
                     ? ScanSettingsModel.AdfResolutionCollection
                     : ScanSettingsModel.GlassResolutionCollection;
 
@@ -246,10 +243,9 @@ namespace GalvoLio.Data {
                 SetPropertyTuple(ref source, value);
 
                 // set resolution to 300 or underif adf
-                if (value.Item1 == ScanSource.ADF) {
-                    // Only the field is clamped, with no persistence, so a stored value above 300
-                    // can come back on reload. For example, 600 becomes 300.
-                    resolution = Math.Min(300, resolution);
+                if (value.Item1 == ScanSource.AdfIfLoaded) {
+                    // The clamped value is saved too. For example, 600 becomes 300.
+                    Resolution = Math.Min(300, resolution);
                 }
 
                 // number has changed, binding update needed

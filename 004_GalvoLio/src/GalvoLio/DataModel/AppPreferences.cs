@@ -61,20 +61,32 @@ namespace GalvoLio.DataModel
 
 		/// <summary>
 		/// Async void: the constructor returns before the folders are loaded, so the folder
-		/// properties can briefly read null. The photo folder falls back to the pictures library;
-		/// the doc folder stays null when none was saved.
+		/// properties can briefly read null; their change is raised once loaded. The photo folder
+		/// falls back to the pictures library; the doc folder stays null when none was saved or
+		/// the saved one cannot be opened.
 		/// </summary>
 		private async void InitDefaultFolders()
 		{
-			if (StorageApplicationPermissions.FutureAccessList.ContainsItem("DefaultDocFolder"))
-				this._defaultDocFolder = await StorageApplicationPermissions.FutureAccessList.GetFolderAsync("DefaultDocFolder");
-			else
-				this._defaultDocFolder = null;
+			try
+			{
+				if (StorageApplicationPermissions.FutureAccessList.ContainsItem("DefaultDocFolder"))
+					this._defaultDocFolder = await StorageApplicationPermissions.FutureAccessList.GetFolderAsync("DefaultDocFolder");
+				else
+					this._defaultDocFolder = null;
+			}
+			catch (Exception) { }
 
-			if (StorageApplicationPermissions.FutureAccessList.ContainsItem("DefaultPhotoFolder"))
-				this._defaultPhotoFolder = await StorageApplicationPermissions.FutureAccessList.GetFolderAsync("DefaultPhotoFolder"); 
-			else
-				this._defaultPhotoFolder = KnownFolders.PicturesLibrary;
+			try
+			{
+				if (StorageApplicationPermissions.FutureAccessList.ContainsItem("DefaultPhotoFolder"))
+					this._defaultPhotoFolder = await StorageApplicationPermissions.FutureAccessList.GetFolderAsync("DefaultPhotoFolder"); 
+				else
+					this._defaultPhotoFolder = KnownFolders.PicturesLibrary;
+			}
+			catch (Exception) { }
+
+			OnPropertyChanged("DefaultDocFolder");
+			OnPropertyChanged("DefaultPhotoFolder");
 		}
 
 		/// <summary>

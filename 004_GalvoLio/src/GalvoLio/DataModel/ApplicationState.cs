@@ -104,9 +104,14 @@ namespace GalvoLio.DataModel
                 var dpi = (int)jobject.GetNamedNumber("dpi");
                 var pixWidth = (int)jobject.GetNamedNumber("pixelWidth");
                 var pixHeight = (int)jobject.GetNamedNumber("pixelHeight");
-                // GetFileAsync throws when the image is gone rather than returning null, so one
-                // missing file ends the restore loop and the remaining entries are dropped.
-                var file = await ApplicationData.Current.LocalFolder.GetFileAsync(name);
+                // GetFileAsync throws when the image is gone rather than returning null; that
+                // entry alone is skipped.
+                StorageFile file = null;
+                try
+                {
+                    file = await ApplicationData.Current.LocalFolder.GetFileAsync(name);
+                }
+                catch (System.IO.FileNotFoundException) { }
 
                 if (file != null)
                 {
@@ -241,12 +246,19 @@ namespace GalvoLio.DataModel
                 dlg.AddCommand(ResLoader.LoadString("Refresh"),
                     () =>
                     {
-                        // This is an async lambda assigned to Action, so its exceptions are not
-                        // observed by the try block below. Choosing Refresh repeatedly recurses
-                        // through another dialog until the device is online.
+                        // This is an async lambda assigned to Action, so the try block below does
+                        // not observe its exceptions; it logs them itself. Choosing Refresh
+                        // repeatedly recurses through another dialog until the device is online.
                         cmdAction = async () =>
                         {
-                            await RefreshCurrentDevice();
+                            try
+                            {
+                                await RefreshCurrentDevice();
+                            }
+                            catch (Exception ex)
+                            {
+                                Logging.WriteException(ex);
+                            }
                         };
                     });
                 try

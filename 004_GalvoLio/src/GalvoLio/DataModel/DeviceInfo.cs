@@ -154,8 +154,9 @@ namespace GalvoLio.DataModel
             {
                 if (value != null)
                 {
-                    // The setter replaces the items in place. It assumes the getter has already
-                    // been read, because _mruDevices is created lazily there.
+                    // The setter replaces the items in place, in a list created here when the
+                    // getter has not been read yet.
+                    _mruDevices = _mruDevices ?? new DiscoveredDeviceList();
                     _mruDevices.Items = value.ToArray();
 
                     PersistMRU();

@@ -208,9 +208,9 @@ namespace GalvoLio.DataModel
 					// before listeners react to the Source change.
 					ResolutionCollection = (value.Item1 == ScanSource.AdfIfLoaded) ? ScanSettingsModel.AdfResolutionCollection : ScanSettingsModel.GlassResolutionCollection;
 					this.SetPropertyTuple(ref this.source, value);
-					// Clamps against the new source's list maximum, bypassing SetPropertyValue, so the
-					// clamped resolution is not written to settings; the event is raised by hand.
-					this.resolution = Math.Min(ResolutionCollection.Max(), this.resolution);
+					// Clamps against the new source's list maximum and saves the clamped resolution;
+					// the event is also raised by hand, as the list changed even when the value did not.
+					this.Resolution = Math.Min(ResolutionCollection.Max(), this.resolution);
 					this.OnPropertyChanged(() => this.Resolution);
 				}
 			}

@@ -71,7 +71,7 @@ namespace GalvoLio.DataModel
             GC.SuppressFinalize(this);
         }
         /// <summary>
-        /// If this image was not saved, delete the temporary image file
+        /// Delete the temporary image file, saved or not (saving copies it elsewhere)
         /// </summary>
         /// <param name="disposing"></param>
         protected virtual void Dispose(bool disposing)

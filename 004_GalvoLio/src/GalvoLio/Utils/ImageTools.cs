@@ -63,15 +63,15 @@ namespace GalvoLio.Utils
                     reader.ReadBytes (headerBytes);
 
                     // Only a C0 marker whose length byte is 11 or 17 counts as the frame header.
+                    // Without a DNL line count the header's height is kept.
                     pos = FindFirstOccurrence (headerBytes, sizeOffsetMarker, sizeOffsetMarkerTips);
-                    if (pos > 0)
+                    if (pos > 0 && offset > 0)
                     {
                         // The height is the field 5 bytes past FF: marker (2) + length (2) +
                         // precision (1). The seek target is pos + 3 + 2.
                         scanStr.Seek ((ulong)(pos + sizeOffsetMarker.Length + 2));
                         var writer = new DataWriter (scanStr);
-                        // DataWriter defaults to big-endian, which is what JPEG needs. If no DNL
-                        // was found, offset stays 0 and 0 is written.
+                        // DataWriter defaults to big-endian, which is what JPEG needs.
                         writer.WriteInt16 ((short) offset);
                         await writer.StoreAsync ();
                         await writer.FlushAsync ();
@@ -237,13 +237,12 @@ namespace GalvoLio.Utils
                     // Save the original resolution of the image to the encoder to avoid unnecessary loss of DPI data.
                     DPI = decoder.DpiX;
 
-                    // The scaledSize of original image.
-                    pixelWidth = decoder.PixelWidth;
-                    pixelHeight = decoder.PixelHeight;
+                    // The scaledSize of original image, as oriented.
+                    pixelWidth = decoder.OrientedPixelWidth;
+                    pixelHeight = decoder.OrientedPixelHeight;
                     var transform = new BitmapTransform ();
-                    // EXIF orientation is applied while decoding, so the pixels come out upright.
-                    // Because of this, the width and height taken from PixelWidth/PixelHeight only
-                    // match for unrotated orientations.
+                    // EXIF orientation is applied while decoding, so the pixels come out upright
+                    // with the oriented width and height.
                     var pixelData = await decoder.GetPixelDataAsync (
                         BitmapPixelFormat.Rgba8,
                         BitmapAlphaMode.Ignore,

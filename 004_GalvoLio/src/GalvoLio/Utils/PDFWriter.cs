@@ -76,7 +76,12 @@ namespace GalvoLio.Utils
             _doc = file;
 
             m_fp = await file.OpenAsync(FileAccessMode.ReadWrite);
+            m_fp.Size = 0;
             m_writer = new DataWriter(m_fp);
+            m_ObjList = null;
+            m_pages_obj = 0;
+            m_pageList = null;
+            m_imageNumber = 0;
 
             m_writer.WriteBuffer(ToBuffer("%PDF-1.3\r"));
         }
@@ -122,6 +127,7 @@ namespace GalvoLio.Utils
                         m_width = width;
                         m_height = height;
                         m_imageNumber++;
+                        m_obj = 0;
 
                         long l = jpg.Length;
                         jpg.Seek(0, System.IO.SeekOrigin.Begin);
@@ -270,7 +276,7 @@ namespace GalvoLio.Utils
 
         public async Task EndFile()
         {
-            if (m_pages_obj > 0)
+            if (m_fp != null && m_pages_obj > 0)
             {
                 int nImgCount = m_imageNumber;
 

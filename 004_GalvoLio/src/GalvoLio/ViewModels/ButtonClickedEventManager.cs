@@ -16,6 +16,11 @@ namespace GalvoLio.ViewModels
             DependencyProperty.RegisterAttached("ButtonClickedCommand", typeof(ICommand),
                 typeof(ButtonClickedEventManager), new PropertyMetadata(null, OnButtonClickedCommandChanged));
 
+        // The Click handler attached for the current command, so that a change can detach it
+        private static DependencyProperty ButtonClickedHandlerProperty =
+            DependencyProperty.RegisterAttached("ButtonClickedHandler", typeof(RoutedEventHandler),
+                typeof(ButtonClickedEventManager), new PropertyMetadata(null));
+
         /// <summary>
         /// Invoked when the ButtonClickedCommand is changed; sets the internal event handlers.
         /// </summary>
@@ -26,18 +31,23 @@ namespace GalvoLio.ViewModels
 
             // Only Button targets are wired; on any other element the property is stored but
             // nothing fires.
+            if (button != null)
+            {
+                // The handler of the previous command goes, so a click runs only the current one.
+                button.Click -= (RoutedEventHandler)button.GetValue(ButtonClickedHandlerProperty);
+            }
             if (button != null && e.NewValue is ICommand)
             {
-                // Each non-null assignment adds another Click handler, so reassigning makes one
-                // click run several commands.
-                button.Click += (o, args) =>
+                RoutedEventHandler handler;
+                button.Click += handler = (o, args) =>
                 {
-                    // Uses the command captured at change time rather than the property's current
-                    // value.
+                    // Uses the command captured at change time; the next change replaces this
+                    // handler.
                     ICommand command = e.NewValue as ICommand;
                     if (command != null)
                         command.Execute(button.Tag);
                 };
+                button.SetValue(ButtonClickedHandlerProperty, handler);
             }
         }
 

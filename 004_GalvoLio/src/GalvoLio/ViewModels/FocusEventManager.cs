@@ -15,6 +15,15 @@ namespace GalvoLio.ViewModels
             DependencyProperty.RegisterAttached("FocusCommand", typeof(ICommand),
                 typeof(FocusEventManager), new PropertyMetadata(null, OnFocusCommandChanged));
 
+        // The GotFocus and LostFocus handlers attached for the current command, so that a change
+        // can detach them
+        private static DependencyProperty GotFocusHandlerProperty =
+            DependencyProperty.RegisterAttached("GotFocusHandler", typeof(RoutedEventHandler),
+                typeof(FocusEventManager), new PropertyMetadata(null));
+        private static DependencyProperty LostFocusHandlerProperty =
+            DependencyProperty.RegisterAttached("LostFocusHandler", typeof(RoutedEventHandler),
+                typeof(FocusEventManager), new PropertyMetadata(null));
+
         /// <summary>
         /// Invoked when the FocusCommand is changed; sets the internal event handlers.
         /// </summary>
@@ -23,26 +32,34 @@ namespace GalvoLio.ViewModels
         {
             UIElement element = depObj as UIElement;
 
-            // Only non-null commands on UIElements attach handlers; setting null later leaves
-            // earlier handlers attached, and each change adds another pair.
+            // Each change detaches the pair of handlers of the previous command; only non-null
+            // commands on UIElements attach a new pair.
+            if (element != null)
+            {
+                element.GotFocus -= (RoutedEventHandler)element.GetValue(GotFocusHandlerProperty);
+                element.LostFocus -= (RoutedEventHandler)element.GetValue(LostFocusHandlerProperty);
+            }
             if (element != null && e.NewValue is ICommand)
             {
                 // The command receives true on focus gain and false on focus loss, so it must
                 // accept a bool parameter.
-                element.GotFocus += (o, args) =>
+                RoutedEventHandler gotFocus, lostFocus;
+                element.GotFocus += gotFocus = (o, args) =>
                 {
-                    // Reads the value captured at change time, not the current property value, so
-                    // a handler keeps invoking the command it was attached with.
+                    // Reads the value captured at change time; the next change replaces this
+                    // handler.
                     ICommand command = e.NewValue as ICommand;
                     if (command != null)
                         command.Execute(true);
                 };
-                element.LostFocus += (o, args) =>
+                element.LostFocus += lostFocus = (o, args) =>
                 {
                     ICommand command = e.NewValue as ICommand;
                     if (command != null)
                         command.Execute(false);
                 };
+                element.SetValue(GotFocusHandlerProperty, gotFocus);
+                element.SetValue(LostFocusHandlerProperty, lostFocus);
             }
         }
 

@@ -28,8 +28,9 @@ namespace GalvoLio.ViewModels
             var control = d as GridView;
             if (control != null)
             {
-                // The handler is added on every change of the property, so setting it twice runs
-                // the command twice; the GridView needs IsItemClickEnabled for ItemClick to fire.
+                // Removed first, so the handler is attached once however often the property
+                // changes; the GridView needs IsItemClickEnabled for ItemClick to fire.
+                control.ItemClick -= new ItemClickEventHandler(gridView_ItemClick);
                 control.ItemClick += new ItemClickEventHandler(gridView_ItemClick);
             }
         }

@@ -16,13 +16,25 @@ namespace GalvoLio.ViewModels
         public static DependencyProperty KeyUpDownCommandProperty =
             DependencyProperty.RegisterAttached("KeyUpDownCommand", typeof(ICommand), typeof(KeyUpDownEventManager), new PropertyMetadata(null, OnKeyUpDownCommandChanged));
 
+        // The KeyDown and KeyUp handlers attached for the current command, so that a change can detach them
+        private static DependencyProperty KeyDownHandlerProperty =
+            DependencyProperty.RegisterAttached("KeyDownHandler", typeof(KeyEventHandler), typeof(KeyUpDownEventManager), new PropertyMetadata(null));
+        private static DependencyProperty KeyUpHandlerProperty =
+            DependencyProperty.RegisterAttached("KeyUpHandler", typeof(KeyEventHandler), typeof(KeyUpDownEventManager), new PropertyMetadata(null));
+
         private static void OnKeyUpDownCommandChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs e)
         {
             var element = depObj as FrameworkElement;
+            if (element != null)
+            {
+                // The pair of handlers of the previous value goes before a new value adds its own.
+                element.KeyDown -= (KeyEventHandler)element.GetValue(KeyDownHandlerProperty);
+                element.KeyUp -= (KeyEventHandler)element.GetValue(KeyUpHandlerProperty);
+            }
             if (element != null && e.NewValue is ICommand)
             {
-                // Each new value adds another pair of handlers; earlier ones are never removed.
-                element.KeyDown += delegate (object o, KeyRoutedEventArgs args)
+                KeyEventHandler keyDown, keyUp;
+                element.KeyDown += keyDown = delegate (object o, KeyRoutedEventArgs args)
                 {
                     ICommand command = e.NewValue as ICommand;
                     if (command != null)
@@ -31,7 +43,7 @@ namespace GalvoLio.ViewModels
                     }
                 };
 
-                element.KeyUp += delegate (object o, KeyRoutedEventArgs args)
+                element.KeyUp += keyUp = delegate (object o, KeyRoutedEventArgs args)
                 {
                     ICommand command = e.NewValue as ICommand;
                     if (command != null)
@@ -39,6 +51,8 @@ namespace GalvoLio.ViewModels
                         command.Execute(args);
                     }
                 };
+                element.SetValue(KeyDownHandlerProperty, keyDown);
+                element.SetValue(KeyUpHandlerProperty, keyUp);
             }
         }
 

@@ -30,6 +30,7 @@ namespace GalvoLio.ViewModels
 			var control = d as ListBox;
 			if (control != null)
 			{
+                control.SelectionChanged -= new SelectionChangedEventHandler(listBox_ItemClick);
                 control.SelectionChanged += new SelectionChangedEventHandler(listBox_ItemClick);
 			}
 		}

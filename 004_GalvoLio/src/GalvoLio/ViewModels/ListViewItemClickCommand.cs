@@ -29,7 +29,8 @@ namespace GalvoLio.ViewModels
 			var control = d as ListView;
 			if (control != null)
 			{
-                // Added on every change of the property, so repeated sets add repeated handlers.
+                // Removed first, so repeated sets leave a single handler.
+                control.ItemClick -= new ItemClickEventHandler(listView_ItemClick);
                 control.ItemClick += new ItemClickEventHandler(listView_ItemClick);
 			}
 		}

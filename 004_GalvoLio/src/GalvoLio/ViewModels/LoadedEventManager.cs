@@ -13,18 +13,29 @@ namespace GalvoLio.ViewModels
         /// </summary>
         public static DependencyProperty LoadedCommandProperty =
             DependencyProperty.RegisterAttached("LoadedCommand", typeof(ICommand), typeof(LoadedEventManager), new PropertyMetadata(null, OnLoadedCommandChanged));
+
+        // The Loaded and Unloaded handlers attached for the current command, so that a change can detach them
+        private static DependencyProperty LoadedHandlerProperty =
+            DependencyProperty.RegisterAttached("LoadedHandler", typeof(RoutedEventHandler), typeof(LoadedEventManager), new PropertyMetadata(null));
+        private static DependencyProperty UnloadedHandlerProperty =
+            DependencyProperty.RegisterAttached("UnloadedHandler", typeof(RoutedEventHandler), typeof(LoadedEventManager), new PropertyMetadata(null));
         
         private static void OnLoadedCommandChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs e)
         {
             var element = depObj as FrameworkElement;
-            // Clearing the property to null adds nothing, yet handlers from earlier values stay
-            // attached and keep firing.
+            // The handlers of the previous value go; clearing the property to null adds none.
+            if (element != null)
+            {
+                element.Loaded -= (RoutedEventHandler)element.GetValue(LoadedHandlerProperty);
+                element.Unloaded -= (RoutedEventHandler)element.GetValue(UnloadedHandlerProperty);
+            }
             if (element != null && e.NewValue is ICommand)
             {
-                element.Loaded += delegate (object o, RoutedEventArgs args)
+                RoutedEventHandler loaded, unloaded;
+                element.Loaded += loaded = delegate (object o, RoutedEventArgs args)
                 {
-                    // Uses the value captured when the handler was added, not the property's
-                    // current value.
+                    // Uses the value captured when the handler was added; the next change
+                    // replaces this handler.
                     ICommand command = e.NewValue as ICommand;
                     if (command != null)
                     {
@@ -32,7 +43,7 @@ namespace GalvoLio.ViewModels
                     }
                 };
 
-                element.Unloaded += delegate (object o, RoutedEventArgs args)
+                element.Unloaded += unloaded = delegate (object o, RoutedEventArgs args)
                 {
                     ICommand command = e.NewValue as ICommand;
                     if (command != null)
@@ -40,6 +51,8 @@ namespace GalvoLio.ViewModels
                         command.Execute(false);
                     }
                 };
+                element.SetValue(LoadedHandlerProperty, loaded);
+                element.SetValue(UnloadedHandlerProperty, unloaded);
             }
         }
 

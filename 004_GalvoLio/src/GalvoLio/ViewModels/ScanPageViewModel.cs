@@ -189,7 +189,8 @@ namespace GalvoLio.ViewModels
                         var pdf = new PDFWriter();
                         await pdf.StartFile(file);
                         foreach (var item in fileItems)
-                            await pdf.InsertImage(await item.GetRenderedFile());
+                            if (!await pdf.InsertImage(await item.GetRenderedFile()))
+                                throw new InvalidOperationException("A page could not be put into " + file.Name);
                         await pdf.EndFile();
                     }
                     foreach (var item in fileItems)

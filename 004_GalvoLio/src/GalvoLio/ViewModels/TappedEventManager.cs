@@ -14,6 +14,11 @@ namespace GalvoLio.ViewModels
             DependencyProperty.RegisterAttached("TappedCommand", typeof(ICommand),
                 typeof(TappedEventManager), new PropertyMetadata(null, OnTappedCommandChanged));
 
+        // The Tapped handler attached for the current command, so that a change can detach it
+        private static DependencyProperty TappedHandlerProperty =
+            DependencyProperty.RegisterAttached("TappedHandler", typeof(TappedEventHandler),
+                typeof(TappedEventManager), new PropertyMetadata(null));
+
         /// <summary>
         /// Invoked when the TappedCommand is changed; sets the internal event handlers.
         /// </summary>
@@ -22,20 +27,26 @@ namespace GalvoLio.ViewModels
         {
             UIElement element = depObj as UIElement;
 
-            // Each new non-null command adds another Tapped handler; previous handlers stay and
-            // still fire with their own captured command.
+            // The handler of the previous command goes before a new command gets its own, so a tap
+            // runs only the current command.
+            if (element != null)
+            {
+                element.Tapped -= (TappedEventHandler)element.GetValue(TappedHandlerProperty);
+            }
             if (element != null && e.NewValue is ICommand)
             {
                 // The command receives the TappedRoutedEventArgs itself, so a typed command must
                 // accept that type.
-                element.Tapped += (o, args) =>
+                TappedEventHandler handler;
+                element.Tapped += handler = (o, args) =>
                 {
-                    // Uses the command captured when the property changed, not the value read at
-                    // tap time.
+                    // Uses the command captured when the property changed; the next change
+                    // replaces this handler.
                     ICommand command = e.NewValue as ICommand;
                     if (command != null)
                         command.Execute(args);
                 };
+                element.SetValue(TappedHandlerProperty, handler);
             }
         }
 

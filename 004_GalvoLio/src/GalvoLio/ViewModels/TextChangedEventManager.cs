@@ -12,12 +12,20 @@ namespace GalvoLio.ViewModels
         public static DependencyProperty TextChangedCommandProperty =
             DependencyProperty.RegisterAttached("TextChangedCommand", typeof(ICommand), typeof(TextChangedEventManager), new PropertyMetadata(null, OnTextChangedCommandChanged));
 
+        // The TextChanged handler attached for the current command, so that a change can detach it
+        private static DependencyProperty TextChangedHandlerProperty =
+            DependencyProperty.RegisterAttached("TextChangedHandler", typeof(TextChangedEventHandler), typeof(TextChangedEventManager), new PropertyMetadata(null));
+
         private static void OnTextChangedCommandChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs e)
         {
-            // Kept in a local only; nothing removes the handler afterwards.
+            // Kept on the text box, so that the next change detaches it.
             TextChangedEventHandler handler = null;
             {
                 var textbox = depObj as TextBox;
+                if (textbox != null)
+                {
+                    textbox.TextChanged -= (TextChangedEventHandler)textbox.GetValue(TextChangedHandlerProperty);
+                }
                 // Only TextBox targets are wired; other targets are ignored without error.
                 if (textbox != null && e.NewValue is ICommand)
                 {
@@ -30,6 +38,7 @@ namespace GalvoLio.ViewModels
                             command.Execute(textbox.Text);
                         }
                     };
+                    textbox.SetValue(TextChangedHandlerProperty, handler);
                 }
             }
         }

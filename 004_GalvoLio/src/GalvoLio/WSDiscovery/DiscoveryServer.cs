@@ -67,7 +67,10 @@ namespace GalvoLio.WSDiscovery
             {
                 // Clears results from the previous run so that every device found in this run
                 // raises Received again.
-                deviceList_.ItemList.Clear();
+                lock (deviceListLock)
+                {
+                    deviceList_.ItemList.Clear();
+                }
 
                 var names = apiHelper_.GetHostNames();
 
@@ -114,28 +117,37 @@ namespace GalvoLio.WSDiscovery
                 datagramSocket.Control.QualityOfService = Windows.Networking.Sockets.SocketQualityOfService.Normal;
                 datagramSocket.MessageReceived += server_MessageReceived;
 
-                var connectionProfile = NetworkInformation.GetInternetConnectionProfile();
+                try
+                {
+                    var connectionProfile = NetworkInformation.GetInternetConnectionProfile();
 
-                // Binds to an ephemeral port on the adapter of the internet connection profile,
-                // not on localNetworkAddress. Replies to the probe come back to this port.
-                await datagramSocket.BindServiceNameAsync("", connectionProfile.NetworkAdapter);
-                datagramSocket.JoinMulticastGroup(new HostName(wsdiscoHostName));
+                    // Binds to an ephemeral port on the adapter of the internet connection profile,
+                    // not on localNetworkAddress. Replies to the probe come back to this port.
+                    await datagramSocket.BindServiceNameAsync("", connectionProfile.NetworkAdapter);
+                    datagramSocket.JoinMulticastGroup(new HostName(wsdiscoHostName));
 
-                // Holds the port of the socket opened last, so with several adapters only that one
-                // is kept.
-                wsdiscoPort = datagramSocket.Information.LocalPort;
+                    // Holds the port of the socket opened last, so with several adapters only that one
+                    // is kept.
+                    wsdiscoPort = datagramSocket.Information.LocalPort;
 
-                result = await SoapMulticast(env, datagramSocket);
+                    result = await SoapMulticast(env, datagramSocket);
+                }
+                catch (Exception e)
+                {
+                    // No connection profile, or a bind that fails, ends this address like a failed
+                    // send below.
+                    Logging.WriteException(e);
+                }
 
                 if (result)
                 {
                     Logging.Write("multicast started successfull on {0}", localNetworkAddress.DisplayName);
                     ITimer timer = apiHelper_.CreateTimer();
                     // Each socket listens for 10 seconds after its probe is sent. timer_Tick then
-                    // closes only the address stored in Tag.
+                    // closes only the socket stored in Tag, if its address still holds it.
                     timer.Interval = new TimeSpan(0, 0, 10);
                     timer.Tick += timer_Tick;
-                    timer.Tag = localNetworkAddress;
+                    timer.Tag = datagramSocket;
                     timer.Start();
                 }
                 else
@@ -154,10 +166,17 @@ namespace GalvoLio.WSDiscovery
             using (Logging logger = new Logging(this, "timer_Tick"))
             {
                 ITimer timer = (ITimer)sender;
-                // Stops the timer so the tick does not repeat. Stop on an address that is already
-                // gone does nothing.
+                // Stops the timer so the tick does not repeat. A socket that is already gone, or
+                // that a later run replaced, is left alone.
                 timer.Stop();
-                Stop(timer.Tag as HostName);
+                lock (serverListLock)
+                {
+                    var entry = serverList.FirstOrDefault(s => s.Value == timer.Tag);
+                    if (entry.Key != null)
+                    {
+                        Stop(entry.Key);
+                    }
+                }
             }
         }
 
@@ -424,7 +443,10 @@ namespace GalvoLio.WSDiscovery
                 DiscoveredDevice dev = null;
                 // Clears the shared list, which the polling loop below then treats as a queue of
                 // candidates.
-                deviceList_.ItemList.Clear();
+                lock (deviceListLock)
+                {
+                    deviceList_.ItemList.Clear();
+                }
 
                 var names = apiHelper_.GetHostNames();
 
@@ -432,6 +454,9 @@ namespace GalvoLio.WSDiscovery
                 {
                     if (name.Type == HostNameType.Ipv4)
                     {
+                        // Disposes any socket still open on this address from an earlier run
+                        // before a new socket replaces its serverList entry.
+                        Stop(name);
                         Envelope env = CreateResolve(struuid);
                         await Start(name, env);
                     }
@@ -454,22 +479,26 @@ namespace GalvoLio.WSDiscovery
 
                             while (!done)
                             {
-                                // The list is read and changed here without deviceListLock while
-                                // receive handlers may be adding to it.
+                                // Receive handlers may be adding to the list, so it is read and
+                                // changed under deviceListLock. Only this loop removes from it,
+                                // so a count above 0 still holds there.
                                 if (deviceList_.ItemList.Count > 0)
                                 {
-                                    if (deviceList_.ItemList[0].ID == struuid)
+                                    lock (deviceListLock)
                                     {
-                                        done = true;
-                                        dev = deviceList_.ItemList[0];
-                                        Logging.Write("Found {0}", dev.Name);
-                                    }
-                                    else
-                                    {
-                                        // Devices whose ID differs from struuid are removed one at
-                                        // a time, so the first device with a matching ID is
-                                        // returned.
-                                        deviceList_.ItemList.RemoveAt(0);
+                                        if (deviceList_.ItemList[0].ID == struuid)
+                                        {
+                                            done = true;
+                                            dev = deviceList_.ItemList[0];
+                                            Logging.Write("Found {0}", dev.Name);
+                                        }
+                                        else
+                                        {
+                                            // Devices whose ID differs from struuid are removed one at
+                                            // a time, so the first device with a matching ID is
+                                            // returned.
+                                            deviceList_.ItemList.RemoveAt(0);
+                                        }
                                     }
                                 }
                                 else

@@ -190,11 +190,12 @@ namespace GalvoLio.WSDiscovery
 
         /// <summary>
         /// Only the ":Computer" type is matched here, and it marks the device Invalid. Scan types
-        /// are added later from the vendor extension and the metadata.
+        /// are added later from the vendor extension and the metadata. A match without the
+        /// optional Types element adds nothing.
         /// </summary>
         protected void ParseDeviceTypes(String types)
         {
-            if (types.Contains(":Computer"))
+            if (types != null && types.Contains(":Computer"))
             {
                 DeviceTypes.Add(DiscoveredDevice.DeviceType.Invalid);
             }
@@ -309,9 +310,9 @@ namespace GalvoLio.WSDiscovery
                             }
                         }
 
-                        // The name is matched case-insensitively. This throws if the name is still
-                        // null, for example when the metadata held no friendly name.
-                        if (this.Name.ToLower().Contains("laserjet") && !this._isWSScanOnly)
+                        // The name is matched case-insensitively. A device still without a name,
+                        // for example when the metadata held no friendly name, is not checked.
+                        if (this.Name != null && this.Name.ToLower().Contains("laserjet") && !this._isWSScanOnly)
                         {
                             var device = new LJSoapScanDevice(this.Address, apiHelper_);
                             if (await device.IsValid())

@@ -126,10 +126,10 @@ namespace GalvoLio.WSDiscovery
 
                                                         if (device != null)
                                                         {
-                                                            FirmwareVersion = string.Format(device.FirmwareVersion);
-                                                            SerialNumber = string.Format(device.SerialNumber);
+                                                            FirmwareVersion = device.FirmwareVersion;
+                                                            SerialNumber = device.SerialNumber;
                                                             // Only the first localized friendly name is taken.
-                                                            FriendlyName = string.Format(device.FriendlyName[0].Value);
+                                                            FriendlyName = device.FriendlyName[0].Value;
                                                         }
                                                     }
                                                     else if (section.Dialect == @"http://schemas.xmlsoap.org/ws/2006/02/devprof/Relationship")

@@ -171,10 +171,13 @@ namespace SynchronizedList.Behaviors
                 }
                 else
                 {
-                    // Detach removes only the selection handler; the collection's change handler
-                    // stays subscribed.
+                    // The old collection's change handler went above; the state goes with the
+                    // selection handler, so a later collection attaches a new one.
                     if (theState != null)
+                    {
                         theState.Detach();
+                        SetState(control, null);
+                    }
                 }
             }
         }
