@@ -611,12 +611,11 @@ namespace GalvoLio
                             // text after "boundary=" up to the next ';', quoted or not, is the
                             // value. "--" is then prepended, which is how each boundary line
                             // appears in the body. A header without a boundary leaves img unset.
-                            int boundaryIndex = contentTypeString.IndexOf("boundary=");
-                            string[] boundarySplitString = boundaryIndex < 0 ? new string[0] : contentTypeString.Substring(boundaryIndex + "boundary=".Length).Split(';');
+                            string[] boundarySplitString = contentTypeString.Split(new[] { "boundary=" }, StringSplitOptions.None);
 
-                            if (boundarySplitString.Count() > 0)
+                            if (boundarySplitString.Count() > 1)
                             {
-                                byte[] header = Encoding.UTF8.GetBytes("--" + boundarySplitString[0].Trim(string.Format(" \"").ToCharArray()));
+                                byte[] header = Encoding.UTF8.GetBytes("--" + boundarySplitString[1].Split(';')[0].Trim(string.Format(" \"").ToCharArray()));
                                 byte[] data = new byte[1024];
 
                                 using (Stream stream = response.GetResponseStream())
