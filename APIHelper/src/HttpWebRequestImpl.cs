@@ -17,7 +17,7 @@ namespace APIHelper
         public HttpWebRequestImpl(string location)
         {
             _requestStream = null;
-            backingfield = (HttpWebRequest)WebRequest.CreateHttp(location);
+            backingfield = WebRequest.CreateHttp(location);
         }
 
         public override string ContentType
@@ -40,8 +40,7 @@ namespace APIHelper
         {
             get
             {
-                WebHeaderCollection whc = backingfield.Headers;
-                return new WebHeaderCollectionImpl(whc);
+                return new WebHeaderCollectionImpl(backingfield.Headers);
             }
             set
             {
@@ -130,13 +129,11 @@ namespace APIHelper
             {
                 // A response that is not an HttpWebResponse becomes a null backing field in the
                 // wrapper.
-                HttpWebResponse hwresp = backingfield.EndGetResponse(asyncResult) as HttpWebResponse;
-                return new WebResponseImpl(hwresp);
+                return new WebResponseImpl(backingfield.EndGetResponse(asyncResult) as HttpWebResponse);
             }
             catch (System.Net.WebException we)
             {
-                WebExceptionImpl we2 = new WebExceptionImpl(we);
-                throw we2;
+                throw new WebExceptionImpl(we);
             }
         }
 
@@ -152,13 +149,11 @@ namespace APIHelper
         {
             try
             {
-                WebResponse resp = await backingfield.GetResponseAsync();
-                return new WebResponseImpl(resp as HttpWebResponse);
+                return new WebResponseImpl(await backingfield.GetResponseAsync() as HttpWebResponse);
             }
             catch (System.Net.WebException we)
             {
-                WebExceptionImpl we2 = new WebExceptionImpl(we);
-                throw we2;
+                throw new WebExceptionImpl(we);
             }
         }
 
