@@ -164,8 +164,7 @@ namespace WelreVik
             var dt = DateTime.Now;
             // Example of a header: "05-Mar-14 02:07:09.1234 PM\t(7)\t", that is, 12-hour time with
             // a marker, followed by the managed thread id.
-            String message = dt.ToString("dd-MMM-yy hh:mm:ss.ffff tt") + "\t(" + Environment.CurrentManagedThreadId + ")\t";
-            return message;
+            return dt.ToString("dd-MMM-yy hh:mm:ss.ffff tt") + "\t(" + Environment.CurrentManagedThreadId + ")\t";
         }
 
         protected static string FormatIndent(int ind)
@@ -189,7 +188,6 @@ namespace WelreVik
                 }
                 WriteLine();
             }
-            return;
         }
 
         public static void WriteHttpRequest(String method, String location)
@@ -203,7 +201,6 @@ namespace WelreVik
                 }
                 WriteLine();
             }
-            return;
         }
 
         public static void WriteHttpResponse(String status, String headers)
@@ -221,7 +218,6 @@ namespace WelreVik
                 }
                 WriteLine();
             }
-            return;
         }
 
         public static void WriteHttpContent(String content)
@@ -236,7 +232,6 @@ namespace WelreVik
                 }
                 WriteLine();
             }
-            return;
         }
 
         public static void WriteException(Exception e)
@@ -319,10 +314,6 @@ namespace WelreVik
                                                             ContinueWith(t3 =>
                                                             {
                                                                 t3.Wait();
-                                                                if (t3.Status == TaskStatus.RanToCompletion)
-                                                                {
-                                                                }
-                                                                return;
                                                             }).Wait();
                                                     }
                                                 }
@@ -330,7 +321,6 @@ namespace WelreVik
                                             catch (Exception)
                                             {
                                             }
-                                            return;
                                         }).Wait();
                                 }
                             }
