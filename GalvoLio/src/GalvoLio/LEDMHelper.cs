@@ -51,9 +51,8 @@ namespace GalvoLio
 
         public System.Uri BuildUri(string formatString, params object[] values)
         {
-            string s = formatString;
             System.Uri uri = new System.Uri(new System.Uri("http://" + m_server + ":" + m_port),
-             System.Uri.EscapeUriString(String.Format(s, values)));
+             System.Uri.EscapeUriString(String.Format(formatString, values)));
 
             // return the LEDM URI
             return uri;
@@ -97,7 +96,7 @@ namespace GalvoLio
                     Log.Info(strLocation);
                     Log.Info(HTTP.MakeRequestDescription(strLocation, strIP, method));
 
-                    req = (IHttpWebRequest)apiHelper_.CreateRequest(strLocation, "http://" + strIP);
+                    req = apiHelper_.CreateRequest(strLocation, "http://" + strIP);
                     // Each request uses its own connection.
                     req.KeepAlive = false;
                     req.Method = method;
@@ -221,8 +220,7 @@ namespace GalvoLio
                         {
                             // We have the ifcstring of the resource type;
                             // Now fetch the manifest: we need to find the URI to this Manifest
-                            object resp = await PerformLEDM("GET", typeof(Manifest), null, null, null, null, ledmtree.ManifestURI, timeout);
-                            Manifest man = resp as Manifest;
+                            Manifest man = await PerformLEDM("GET", typeof(Manifest), null, null, null, null, ledmtree.ManifestURI, timeout) as Manifest;
                             if (man != null)
                             {
                                 // find the type
@@ -371,8 +369,7 @@ namespace GalvoLio
                 {
                     stream.Position = 0;
                     XmlSerializer serializer = new XmlSerializer(objType);
-                    object deserialized = serializer.Deserialize(stream);
-                    return deserialized;
+                    return serializer.Deserialize(stream);
                 }
             }
         }

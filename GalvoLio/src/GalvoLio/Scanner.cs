@@ -374,7 +374,7 @@ namespace GalvoLio
                                 // so the first page is not missed.
                                 wia.PageAdded += async delegate(object s, StorageFile file)
                                 {
-                                    await _apiHelper.RunAsync((Action)(() =>
+                                    await _apiHelper.RunAsync(() =>
                                     {
                                         successfulScan = true;
                                         _pageCount++;
@@ -382,7 +382,7 @@ namespace GalvoLio
                                             AddItem(this,
                                                 new ScannedItem(file, settings.ColorGray));
                                         StatusUpdate(_resLoader.LoadString("ScanningNextPage"));
-                                    }));
+                                    });
                                 };
                                 StatusUpdate(_resLoader.LoadString("Scanning"));
                                 _scanstatus = await wia.ScanToFolderAsync(_destinationFolder);

@@ -14,15 +14,14 @@ namespace GalvoLio
     {
         public override async Task Refresh()
         {
-            using (WelreVik.Logging HPProp = new WelreVik.Logging(this, "Refresh"))
+            using (WelreVik.Logging log = new WelreVik.Logging(this, "Refresh"))
             {
                 try
                 {
                     DeviceInformationCollection devices = await DeviceInformation.FindAllAsync(ImageScanner.GetDeviceSelector());
                     // Matches by exact device ID; no match, including when no scanners are found,
                     // marks the device offline.
-                    DeviceInformation d = devices.FirstOrDefault(new Func<DeviceInformation, bool>(
-                                    (dev) => dev.Id == this.ID));
+                    DeviceInformation d = devices.FirstOrDefault(dev => dev.Id == this.ID);
                     
                     if (d != null)
                         this.IsOnline = true;
@@ -37,7 +36,7 @@ namespace GalvoLio
                 {
                     // Only the message is logged and nothing is rethrown, so callers never see a
                     // failure and IsOnline keeps its earlier value.
-                    HPProp.LogMessage(ex.Message, WelreVik.LogLevels.PROBLEM);
+                    log.LogMessage(ex.Message, WelreVik.LogLevels.PROBLEM);
                 }
             }
         }
