@@ -398,7 +398,7 @@ namespace GalvoLio
                         if (job != null)
                         {
                             scanJob = (LEDM.ScanJob)GetAnyElement(job.Any, typeof(LEDM.ScanJob));
-                            Logging.Write("JobState={0}, PreScanPage={1}", ((LEDM.JobJobState)job.JobState).ToString(), scanJob.PreScanPage != null ? (((LEDM.PageState)scanJob.PreScanPage.PageState).ToString()) : "null");
+                            Logging.Write("JobState={0}, PreScanPage={1}", job.JobState.ToString(), scanJob.PreScanPage != null ? scanJob.PreScanPage.PageState.ToString() : "null");
                             // A page that is ready to upload ends polling before the job state is
                             // examined, so a ready page is downloaded even if the job is in a
                             // non-Processing state.
@@ -422,10 +422,10 @@ namespace GalvoLio
                             }
                             // While processing, a device that is idle or busy (ScanInUse) keeps
                             // polling; any other device status ends the scan.
-                            ScanStatus status2 = await GetScanStatus();
-                            if(status2 != ScanStatus.OK && status2 != ScanStatus.MorePagesAvailable && status2 != ScanStatus.ScanInUse)
+                            ScanStatus deviceStatus = await GetScanStatus();
+                            if(deviceStatus != ScanStatus.OK && deviceStatus != ScanStatus.MorePagesAvailable && deviceStatus != ScanStatus.ScanInUse)
                             {
-                                return status2;
+                                return deviceStatus;
                             }
                         }
                         else
@@ -464,7 +464,7 @@ namespace GalvoLio
                                 stream.Dispose();
                                 return ScanStatus.Canceled;
                             }
-                            using (Stream stream2 = await outputFile.OpenStreamForWriteAsync())
+                            using (Stream outputStream = await outputFile.OpenStreamForWriteAsync())
                             {
                                 using (stream)
                                 {
@@ -475,7 +475,7 @@ namespace GalvoLio
                                         // an empty array at end of stream, which ends the loop.
                                         while ((buffer = reader.ReadBytes(1024)) != null && buffer.Length > 0)
                                         {
-                                            stream2.Write(buffer, 0, buffer.Length);
+                                            outputStream.Write(buffer, 0, buffer.Length);
                                         }
                                     }
                                 }
@@ -648,26 +648,26 @@ namespace GalvoLio
                         resolution.y = Convert.ToInt32(RESTRes.YResolution);
                         _scanCaps.supportedAdfResolutions.Add(resolution);
                     }
-                    int maxX2 = Convert.ToInt32(_ledmScanCaps.Adf.InputSourceCaps.MaxWidth);
-                    int maxY2 = Convert.ToInt32(_ledmScanCaps.Adf.InputSourceCaps.MaxHeight);
+                    int adfMaxX = Convert.ToInt32(_ledmScanCaps.Adf.InputSourceCaps.MaxWidth);
+                    int adfMaxY = Convert.ToInt32(_ledmScanCaps.Adf.InputSourceCaps.MaxHeight);
                     _scanCaps.extAdfSensor.minX = minX;
                     _scanCaps.extAdfSensor.minY = minY;
-                    _scanCaps.extAdfSensor.maxX = maxX2;
-                    _scanCaps.extAdfSensor.maxY = maxY2;
+                    _scanCaps.extAdfSensor.maxX = adfMaxX;
+                    _scanCaps.extAdfSensor.maxY = adfMaxY;
                     // The ADF input tray uses the same extents as the ADF sensor.
                     _scanCaps.extAdfInputTray = _scanCaps.extAdfSensor;
                 }
                 _scanCaps.hasFlatbed = !(_ledmScanCaps.Platen == null);
                 if (_ledmScanCaps.Platen != null)
                 {
-                    int minX2 = Convert.ToInt32(_ledmScanCaps.Platen.InputSourceCaps.MinWidth);
-                    int minY2 = Convert.ToInt32(_ledmScanCaps.Platen.InputSourceCaps.MinHeight);
-                    int maxX3 = Convert.ToInt32(_ledmScanCaps.Platen.InputSourceCaps.MaxWidth);
-                    int maxY3 = Convert.ToInt32(_ledmScanCaps.Platen.InputSourceCaps.MaxHeight);
-                    _scanCaps.extFlatbed.minX = minX2;
-                    _scanCaps.extFlatbed.minY = minY2;
-                    _scanCaps.extFlatbed.maxX = maxX3;
-                    _scanCaps.extFlatbed.maxY = maxY3;
+                    int platenMinX = Convert.ToInt32(_ledmScanCaps.Platen.InputSourceCaps.MinWidth);
+                    int platenMinY = Convert.ToInt32(_ledmScanCaps.Platen.InputSourceCaps.MinHeight);
+                    int platenMaxX = Convert.ToInt32(_ledmScanCaps.Platen.InputSourceCaps.MaxWidth);
+                    int platenMaxY = Convert.ToInt32(_ledmScanCaps.Platen.InputSourceCaps.MaxHeight);
+                    _scanCaps.extFlatbed.minX = platenMinX;
+                    _scanCaps.extFlatbed.minY = platenMinY;
+                    _scanCaps.extFlatbed.maxX = platenMaxX;
+                    _scanCaps.extFlatbed.maxY = platenMaxY;
                     _scanCaps.supportedFlatbedResolutions = new List<Res>();
                     foreach (LEDM.Resolution RESTRes in _ledmScanCaps.Platen.InputSourceCaps.SupportedResolutions)
                     {

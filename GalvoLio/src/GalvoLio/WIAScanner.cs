@@ -24,7 +24,7 @@ namespace GalvoLio
         private int _pageCount = 1;
         private int _processedPageCount = 1;
         private ImageScanner _imageScanner ;
-        private System.Threading.CancellationTokenSource _cancellationToken;
+        private System.Threading.CancellationTokenSource _cancellationTokenSource;
         private bool _pageScanned;
         private ScanStatus _status;
         #endregion
@@ -63,7 +63,7 @@ namespace GalvoLio
                     // The load is bounded by StandardTimeout. A fault maps its HRESULT to a
                     // status, while a timeout reports ScanUnreachable; both leave the scanner
                     // null.
-                    ImageScanner imageScanner = await TimeoutTask<ImageScanner>.Create(LoadImageScannerAsync, _apiHelper.StandardTimeout, ex =>
+                    _imageScanner = await TimeoutTask<ImageScanner>.Create(LoadImageScannerAsync, _apiHelper.StandardTimeout, ex =>
                     {
                         Logging.WriteException(ex);
                         status = MapWIAHRESULT(ex.HResult);
@@ -73,8 +73,6 @@ namespace GalvoLio
                         status = ScanStatus.ScanUnreachable;
                         return null;
                     }, "InitAsync");
-
-                    _imageScanner = imageScanner;
 
                     // Capabilities are read only when a device was actually loaded, so _scanCaps
                     // stays at its defaults otherwise. A lookup that finds no device is unreachable.
@@ -116,8 +114,8 @@ namespace GalvoLio
             {
                 // Cancelling the token makes the awaited scan task throw
                 // OperationCanceledException, which ScanToFolderAsync maps to Canceled. Before any
-                // scan has started, the token is null and nothing happens.
-                _cancellationToken?.Cancel();
+                // scan has started, the token source is null and nothing happens.
+                _cancellationTokenSource?.Cancel();
 
                 return Task.FromResult(ScanStatus.OK);
             }
@@ -149,7 +147,7 @@ namespace GalvoLio
                 // source, because a feeder scan can fall back to the glass.
                 if (_imageScanner.IsScanSourceSupported(ImageScannerScanSource.Flatbed) == true)
                 {
-                    _imageScanner.FlatbedConfiguration.ColorMode = settings.ColorGray == 0 ? ImageScannerColorMode.Color : ImageScannerColorMode.Grayscale;
+                    _imageScanner.FlatbedConfiguration.ColorMode = settings.ColorGray == DataType.Color ? ImageScannerColorMode.Color : ImageScannerColorMode.Grayscale;
 
                     var resolution = new ImageScannerResolution
                     {
@@ -190,7 +188,7 @@ namespace GalvoLio
 
                 if ((_imageScanner.IsScanSourceSupported(ImageScannerScanSource.Feeder) == true) && (settings.Source == InputSource.Adf))
                 {
-                    _imageScanner.FeederConfiguration.ColorMode = settings.ColorGray == 0 ? ImageScannerColorMode.Color : ImageScannerColorMode.Grayscale;
+                    _imageScanner.FeederConfiguration.ColorMode = settings.ColorGray == DataType.Color ? ImageScannerColorMode.Color : ImageScannerColorMode.Grayscale;
 
                     var resolution = new ImageScannerResolution
                     {
@@ -365,13 +363,13 @@ namespace GalvoLio
             {
                 // A new token is made for each scan, so an earlier cancel does not carry over into
                 // this one.
-                _cancellationToken = new System.Threading.CancellationTokenSource();
+                _cancellationTokenSource = new System.Threading.CancellationTokenSource();
                 _pageScanned = false;
                 var operation = _imageScanner.ScanFilesToFolderAsync(src, folder);
 
                 operation.Progress = ScanProgress;
 
-                var result = await operation.AsTask(_cancellationToken.Token);
+                var result = await operation.AsTask(_cancellationTokenSource.Token);
 
                 // _status may already have been set by AddFiles (for example OutOfMemoryError)
                 // while the scan was running, and that status wins over anything computed below.
@@ -434,8 +432,7 @@ namespace GalvoLio
                         // until each of these pages is processed or dropped.
                         _pageCount += result.ScannedFiles.Count;
                         Logging.Write("Scan Progress {0} files to process", result.ScannedFiles.Count);
-                        var files = result.ScannedFiles;
-                        AddFiles(files);
+                        AddFiles(result.ScannedFiles);
                         Logging.Write("Status {0}", operation.Status.ToString());
                     }
                 }
