@@ -77,10 +77,10 @@ namespace GalvoLio.DataModel
                 {
                     try
                     {
-                        var roamingSettings = ApplicationData.Current.LocalSettings;
-                        if (roamingSettings.Values.ContainsKey("CurrentDevice"))
+                        var localSettings = ApplicationData.Current.LocalSettings;
+                        if (localSettings.Values.ContainsKey("CurrentDevice"))
                         {
-                            byte[] bytes = (byte[])roamingSettings.Values["CurrentDevice"];
+                            byte[] bytes = (byte[])localSettings.Values["CurrentDevice"];
                             DiscoveredDeviceList list = Utils.DataSerializer<DiscoveredDeviceList>.Deserialize(bytes);
                             // The saved value is a one-item list, so the chosen device is always
                             // at index 0. A missing, empty or unreadable entry throws and is
@@ -108,11 +108,11 @@ namespace GalvoLio.DataModel
 
                 try
                 {
-                    var roamingSettings = ApplicationData.Current.LocalSettings;
+                    var localSettings = ApplicationData.Current.LocalSettings;
                     // The chosen device is wrapped in a one-item list so it is saved in the same
                     // format as the recent list. A null device is saved as a list holding null.
                     DiscoveredDeviceList list = new DiscoveredDeviceList { Items = new DiscoveredDevice[1] { _currentDevice } };
-                    roamingSettings.Values["CurrentDevice"] = Utils.DataSerializer<DiscoveredDeviceList>.Serialize(list);
+                    localSettings.Values["CurrentDevice"] = Utils.DataSerializer<DiscoveredDeviceList>.Serialize(list);
 
                 }
                 catch { }
@@ -128,10 +128,10 @@ namespace GalvoLio.DataModel
                 {
                     try
                     {
-                        var roamingSettings = ApplicationData.Current.LocalSettings;
-                        if (roamingSettings.Values.ContainsKey("MRUDevices"))
+                        var localSettings = ApplicationData.Current.LocalSettings;
+                        if (localSettings.Values.ContainsKey("MRUDevices"))
                         {
-                            byte[] bytes = (byte[])roamingSettings.Values["MRUDevices"];
+                            byte[] bytes = (byte[])localSettings.Values["MRUDevices"];
 
                             _mruDevices = Utils.DataSerializer<DiscoveredDeviceList>.Deserialize(bytes);
                         }
@@ -176,8 +176,8 @@ namespace GalvoLio.DataModel
         {
             try
             {
-                var roamingSettings = ApplicationData.Current.LocalSettings;
-                roamingSettings.Values["MRUDevices"] = Utils.DataSerializer<DiscoveredDeviceList>.Serialize(_mruDevices);
+                var localSettings = ApplicationData.Current.LocalSettings;
+                localSettings.Values["MRUDevices"] = Utils.DataSerializer<DiscoveredDeviceList>.Serialize(_mruDevices);
             }
             catch { }
         }
@@ -294,7 +294,7 @@ namespace GalvoLio.DataModel
             foreach (var l in list)
                 _availableDevices.Add(l);
 
-            return await Task.FromResult<bool>(added);
+            return added;
         }
 
         async Task<List<DiscoveredDevice>> EnumerateWIAScanners()

@@ -32,7 +32,7 @@ namespace GalvoLio.Utils
             // SOF0 length low bytes: 8 + 3 × components gives 11 for one component (gray) and 17
             // for three (color). This helps skip FF C0 bytes that are not the frame header.
             var sizeOffsetMarkerTips = new byte[] {11, 17};
-            int offset = 0;
+            int lineCount = 0;
             // The file is opened for read/write because the height is patched in place and nothing
             // else in the file moves.
             using (var scanStr = await file.OpenAsync (FileAccessMode.ReadWrite))
@@ -53,7 +53,7 @@ namespace GalvoLio.Utils
                     // The line count is big-endian. Bytes 0x0C 0x80 after the marker give 12 × 256
                     // + 128 = 3200 lines.
                     if (pos > 0 && pos + sizeOffsetTips.Length + 1 < 500)
-                        offset = headerBytes[pos + sizeOffsetTips.Length]*256 + headerBytes[pos + sizeOffsetTips.Length + 1];
+                        lineCount = headerBytes[pos + sizeOffsetTips.Length]*256 + headerBytes[pos + sizeOffsetTips.Length + 1];
 
                     //check if JPEG header needs to be patched
                     scanStr.Seek (0);
@@ -65,14 +65,14 @@ namespace GalvoLio.Utils
                     // Only a C0 marker whose length byte is 11 or 17 counts as the frame header.
                     // Without a DNL line count the header's height is kept.
                     pos = FindFirstOccurrence (headerBytes, sizeOffsetMarker, sizeOffsetMarkerTips);
-                    if (pos > 0 && offset > 0)
+                    if (pos > 0 && lineCount > 0)
                     {
                         // The height is the field 5 bytes past FF: marker (2) + length (2) +
                         // precision (1). The seek target is pos + 3 + 2.
                         scanStr.Seek ((ulong)(pos + sizeOffsetMarker.Length + 2));
                         var writer = new DataWriter (scanStr);
                         // DataWriter defaults to big-endian, which is what JPEG needs.
-                        writer.WriteInt16 ((short) offset);
+                        writer.WriteInt16 ((short) lineCount);
                         await writer.StoreAsync ();
                         await writer.FlushAsync ();
                         // Detaching keeps the writer from closing the stream before the using
