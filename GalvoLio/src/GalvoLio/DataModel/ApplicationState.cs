@@ -54,14 +54,13 @@ namespace GalvoLio.DataModel
                 await file.DeleteAsync();
             }
             catch (Exception) { }
-            return await Task.FromResult(this);
+            return this;
         }
 
 
         public async Task<object> SaveLocalDataAsync()
         {
             var jarray = new JsonArray();
-            bool isCurrent = false;
 
             foreach (ScannedItem item in ScannedItems)
             {
@@ -72,8 +71,7 @@ namespace GalvoLio.DataModel
                 jitem.Add("guid", JsonValue.CreateStringValue(item.Guid.ToString()));
                 // Only the item that is reference-equal to CurrentItem is flagged, so at most one
                 // entry is written with "current" true.
-                isCurrent = item == CurrentItem;
-                jitem.Add("current", JsonValue.CreateBooleanValue(isCurrent));
+                jitem.Add("current", JsonValue.CreateBooleanValue(item == CurrentItem));
                 jitem.Add("dpi", JsonValue.CreateNumberValue(item.Dpi));
                 jitem.Add("pixelWidth", JsonValue.CreateNumberValue(item.PixelWidth));
                 jitem.Add("pixelHeight", JsonValue.CreateNumberValue(item.PixelHeight));
@@ -86,7 +84,7 @@ namespace GalvoLio.DataModel
             // which LoadLocalDataAsync treats as nothing to restore.
             if (jarray.Count > 0)
                 await FileIO.WriteTextAsync(file, jarray.Stringify());
-            return await Task.FromResult((object)null);
+            return null;
         }
 
         async Task RestoreItems(IEnumerable<IJsonValue> array)

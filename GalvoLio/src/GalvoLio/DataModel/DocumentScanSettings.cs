@@ -74,7 +74,7 @@ namespace GalvoLio.DataModel
                 && PageSize.Item1 == ScanPageSize.Letter
                 && Compression.Item1 == ScanCompression.Medium
                 && Resolution == 300
-                && Source.Item1 == default(ScanSource))
+                && Source.Item1 == ScanSource.AdfIfLoaded)
                 _customOrDefault = _loader.LoadString("DefaultSettings", true);
             else
                 _customOrDefault = _loader.LoadString("CustomSettings", true);

@@ -39,7 +39,7 @@ namespace GalvoLio.DataModel
         /// <summary>
         /// Fills the given list once with every value of T, in the order Enum.GetValues returns
         /// them. The resource key is the enum type name joined to the value name, e.g. ScanSource
-        /// plus a value "Adf" gives "ScanSourceAdf".
+        /// plus a value "AdfIfLoaded" gives "ScanSourceAdfIfLoaded".
         /// </summary>
         private static List<Tuple<T, string>> CreateTuples<T>(List<Tuple<T, string>> collection, GalvoLio.Utils.StringResourceLoader loader)
         {

@@ -275,8 +275,7 @@ namespace GalvoLio.DataModel
             await file.CopyAndReplaceAsync(file2);
             // A null guid makes the copy get a new GUID. Its Dpi and pixel sizes stay 0 until
             // UpdateWidthHeight runs on it.
-            var ret = new ScannedItem(file2, DataType, RenderHeight, _rotation, null);
-            return ret;
+            return new ScannedItem(file2, DataType, RenderHeight, _rotation, null);
         }
         /// <summary>
         /// Get a file which represents the image in its original size - doesn't respond to rotation setting
@@ -284,9 +283,7 @@ namespace GalvoLio.DataModel
         /// <returns></returns>
         public async Task<StorageFile> GetRenderedFile()
         {
-            var file = await ApplicationData.Current.LocalFolder.GetFileAsync(_imageName);
-            
-            return file;
+            return await ApplicationData.Current.LocalFolder.GetFileAsync(_imageName);
         }
         /// <summary>
         /// Update the width & height properties from a metadata read from the backing file

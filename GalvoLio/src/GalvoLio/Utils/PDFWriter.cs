@@ -215,8 +215,7 @@ namespace GalvoLio.Utils
                     // component count, so 3 components give 24 and 1 component gives 8.
                     if (buff[idx + 1] == 0xc0)
                     {
-                        int m = buff[idx + 9] * 8;
-                        return m;
+                        return buff[idx + 9] * 8;
                     }
                     else
                     {

@@ -41,8 +41,7 @@ namespace GalvoLio.Utils
                 {
                     // Whichever finishes first wins; a faulting task also completes first and its
                     // exception is rethrown by the await below.
-                    var task2 = Task.Delay(timeout);
-                    finishTask = await Task.WhenAny(task, task2);
+                    finishTask = await Task.WhenAny(task, Task.Delay(timeout));
                 }
                 else
                 {

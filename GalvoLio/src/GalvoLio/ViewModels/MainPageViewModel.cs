@@ -160,7 +160,7 @@ namespace GalvoLio.ViewModels
             else if( !_appstate.ActivatedWithDevice )
             {
                 // Waits until the dialog closes; the returned string is not used.
-                String s = await PromptSelectDevice();
+                await PromptSelectDevice();
             }
         }
         /// <summary>

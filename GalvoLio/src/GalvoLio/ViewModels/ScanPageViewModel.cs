@@ -108,8 +108,7 @@ namespace GalvoLio.ViewModels
                 ScannedItems.Add(item);
                 await item.UpdateWidthHeight();
             };
-            ScanPreset preset = _appstate.SelectedPreset;
-            if (await _scanner.PerformScan(PresetSettings.UserScanSettings, preset))
+            if (await _scanner.PerformScan(PresetSettings.UserScanSettings, _appstate.SelectedPreset))
                 _appstate.DeviceInfo.AddToMRU();
             IsScanning = false;
         }
