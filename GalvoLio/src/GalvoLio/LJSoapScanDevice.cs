@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using APIHelperInterface;
 using SoapScan;
@@ -56,7 +57,7 @@ namespace GalvoLio
                     env.body.GetScannerElements = new GetScannerElements();
                     using (IWebResponse response = await SoapPost(env, apiHelper_.StandardTimeout))
                     {
-                        if (response != null && (int)response.StatusCode == 200)
+                        if (response != null && response.StatusCode == HttpStatusCode.OK)
                             return DeserializeResponseEnvelope(response).body.ScanElements;
                     }
                 }
@@ -213,7 +214,7 @@ namespace GalvoLio
                     {
                         if (response == null)
                             return ScanStatus.ScanUnreachable;
-                        if ((int)response.StatusCode == 200)
+                        if (response.StatusCode == HttpStatusCode.OK)
                         {
                             CreateScanJobResponseType job = DeserializeResponseEnvelope(response).body.CreateScanJobResponseType;
                             if (job == null)
@@ -259,7 +260,7 @@ namespace GalvoLio
                     {
                         if (response == null)
                             return ScanStatus.ScanUnreachable;
-                        if ((int)response.StatusCode == 200)
+                        if (response.StatusCode == HttpStatusCode.OK)
                         {
                             using (Stream stream = response.GetResponseStream())
                             using (MemoryStream image = new MemoryStream())
@@ -302,7 +303,7 @@ namespace GalvoLio
                     env.body.CancelJobRequest = new CancelJobRequest { JobId = jobId };
                     using (IWebResponse response = await SoapPost(env, apiHelper_.StandardTimeout))
                     {
-                        if (response != null && (int)response.StatusCode == 200)
+                        if (response != null && response.StatusCode == HttpStatusCode.OK)
                             return ScanStatus.OK;
                         this.jobId_ = jobId;
                         return response == null ? ScanStatus.ScanUnreachable : ScanStatus.ScanCommunicationFailed;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using WelreVik;
@@ -253,7 +254,7 @@ namespace GalvoLio
 
                 envelope.header = new Header()
                 {
-                    To = string.Format(url_),
+                    To = url_,
                     MessageID = "urn:uuid:" + Guid.NewGuid().ToString(),
                     From = new From()
                     {
@@ -289,7 +290,7 @@ namespace GalvoLio
                 {
                     using (IWebResponse response = await this.SoapPost(env, this.apiHelper_.StandardTimeout))
                     {
-                        if (response != null && (int)response.StatusCode == 200)
+                        if (response != null && response.StatusCode == HttpStatusCode.OK)
                         {
                             env = this.DeserializeResponseEnvelope(response);
 
@@ -374,7 +375,7 @@ namespace GalvoLio
 
                     using (IWebResponse response = await this.SoapPost(env, this.apiHelper_.LongTimeout))
                     {
-                        if (response != null && (int)response.StatusCode == 200)
+                        if (response != null && response.StatusCode == HttpStatusCode.OK)
                         {
                             env = this.DeserializeResponseEnvelope(response);
                             CreateScanJobResponseType createScanJobResponseType = env.body.WSCreateScanJobResponseType;
@@ -439,15 +440,15 @@ namespace GalvoLio
                 {
                     JobName = new String255ExtType()
                     {
-                        Value = string.Format("Scan Picture")
+                        Value = "Scan Picture"
                     },
                     JobOriginatingUserName = new String255ExtType()
                     {
-                        Value = string.Format("IXVEVO Scan and Capture"),
+                        Value = "IXVEVO Scan and Capture",
                     },
                     JobInformation = new String255ExtType()
                     {
-                        Value = string.Format("Testing"),
+                        Value = "Testing",
                     }
                 };
 
@@ -544,9 +545,9 @@ namespace GalvoLio
                 };
 
                 List<int> supportedResolutions = _scanConfig.Platen.PlatenResolutions.Widths.Select(res => res.Value).ToList();
-                // The resolution is the value of SOAP_SERVER_BUSY (100) when the platen lists it.
-                // Otherwise the first listed width is used.
-                int resolution = supportedResolutions.Contains(SOAP_SERVER_BUSY) ? SOAP_SERVER_BUSY : supportedResolutions[0];
+                // The resolution is 100 when the platen lists it. Otherwise the first listed width
+                // is used.
+                int resolution = supportedResolutions.Contains(100) ? 100 : supportedResolutions[0];
 
                 scanTicket.DocumentParameters.MediaSides.MediaFront.Resolution = new ResolutionPairExtType()
                 {
@@ -564,8 +565,6 @@ namespace GalvoLio
                     ScanRegionHeight = new DimensionExtType() { Value = precropHeight },
                 };
             }
-
-            return;
         }
 
         protected override async Task<ScanStatus> RetrieveImage()
@@ -583,7 +582,7 @@ namespace GalvoLio
                         {
                             DocumentName = new String255ExtType()
                             {
-                                Value = string.Format("Scan picture"),
+                                Value = "Scan picture",
                             }
                         },
                         JobId = new IntOneExtType()
@@ -604,7 +603,7 @@ namespace GalvoLio
                     // Soap post
                     using (IWebResponse response = await SoapPost(env, this.apiHelper_.LongTimeout))
                     {
-                        if (response != null && (int)response.StatusCode == 200)
+                        if (response != null && response.StatusCode == HttpStatusCode.OK)
                         {
                             string contentTypeString = response.Headers["Content-Type"];
                             // The multipart boundary is read from the Content-Type header: the
@@ -615,7 +614,7 @@ namespace GalvoLio
 
                             if (boundarySplitString.Count() > 1)
                             {
-                                byte[] header = Encoding.UTF8.GetBytes("--" + boundarySplitString[1].Split(';')[0].Trim(string.Format(" \"").ToCharArray()));
+                                byte[] header = Encoding.UTF8.GetBytes("--" + boundarySplitString[1].Split(';')[0].Trim(" \"".ToCharArray()));
                                 byte[] data = new byte[1024];
 
                                 using (Stream stream = response.GetResponseStream())
@@ -655,7 +654,7 @@ namespace GalvoLio
                                                 if (size > 0)
                                                 {
                                                     // strip out the header and ending bytes
-                                                    this.img = new byte[boundaryStartPositions[2] - 2 - endHeaderPositions[0] - pattern.Length];
+                                                    this.img = new byte[size];
                                                     Buffer.BlockCopy(bytes, endHeaderPositions[0] + pattern.Length, this.img, 0, this.img.Length);
                                                 }
                                             }
@@ -785,7 +784,7 @@ namespace GalvoLio
                     // Soap post
                     using (IWebResponse response = await this.SoapPost(env, this.apiHelper_.StandardTimeout))
                     {
-                        if (response != null && (int)response.StatusCode == 200)
+                        if (response != null && response.StatusCode == HttpStatusCode.OK)
                         {
                             env = this.DeserializeResponseEnvelope(response);
                             // Only the first returned element is used, because exactly one element
@@ -875,15 +874,15 @@ namespace GalvoLio
                 {
                     JobName = new String255ExtType()
                     {
-                        Value = string.Format("Scan Picture")
+                        Value = "Scan Picture"
                     },
                     JobOriginatingUserName = new String255ExtType()
                     {
-                        Value = string.Format("IXVEVO Scan and Capture"),
+                        Value = "IXVEVO Scan and Capture",
                     },
                     JobInformation = new String255ExtType()
                     {
-                        Value = string.Format("Testing"),
+                        Value = "Testing",
                     }
                 };
 
@@ -945,13 +944,13 @@ namespace GalvoLio
                 scanTicket.DocumentParameters.InputSource.MustHonorSpecified = true;
                 scanTicket.DocumentParameters.InputSource.MustHonor = true;
 
-                // User coordinates are converted by multiplying by 1000 and dividing by the
-                // constant whose value is 300. For example, XStart 150 gives 150 * 1000 / 300 =
-                // 500. Integer division truncates any fraction.
-                int x = (settings.XStart * 1000) / SECONDS_UNTIL_RETRIEVE_IMAGE_TIMES_OUT;
-                int y = (settings.YStart * 1000) / SECONDS_UNTIL_RETRIEVE_IMAGE_TIMES_OUT;
-                int w = (settings.Width * 1000) / SECONDS_UNTIL_RETRIEVE_IMAGE_TIMES_OUT;
-                int h = (settings.Height * 1000) / SECONDS_UNTIL_RETRIEVE_IMAGE_TIMES_OUT;
+                // User coordinates are converted by multiplying by 1000 and dividing by 300. For
+                // example, XStart 150 gives 150 * 1000 / 300 = 500. Integer division truncates any
+                // fraction.
+                int x = (settings.XStart * 1000) / 300;
+                int y = (settings.YStart * 1000) / 300;
+                int w = (settings.Width * 1000) / 300;
+                int h = (settings.Height * 1000) / 300;
 
                 // Device limits come from the platen or the ADF front, depending on the source
                 // already written into the ticket. Those limits clip the width and height below so
@@ -1004,11 +1003,11 @@ namespace GalvoLio
                     MustHonor = true,
                     ScalingHeight = new ScalingRangeType()
                     {
-                        Value = SOAP_SERVER_BUSY
+                        Value = 100
                     },
                     ScalingWidth = new ScalingRangeType()
                     {
-                        Value = SOAP_SERVER_BUSY
+                        Value = 100
                     }
                 };
 
@@ -1222,7 +1221,7 @@ namespace GalvoLio
                     {
                         using (IWebResponse response = await this.SoapPost(envelope, this.apiHelper_.StandardTimeout))
                         {
-                            if (response != null && (int)response.StatusCode == 200)
+                            if (response != null && response.StatusCode == HttpStatusCode.OK)
                             {
                                 // A 200 reply means the device accepted the request. The job may
                                 // already have finished on its own.

@@ -304,7 +304,7 @@ namespace GalvoLio.WSDiscovery
                             // ServiceEndpoint.
                             if (endpoint.Key.Contains(":ScannerServiceType"))
                             {
-                                this.ServiceEndpoint = string.Format(endpoint.Value);
+                                this.ServiceEndpoint = endpoint.Value;
                                 if (!this.DeviceTypes.Contains(DiscoveredDevice.DeviceType.WSScan))
                                     this.DeviceTypes.Add(DiscoveredDevice.DeviceType.WSScan);
                             }

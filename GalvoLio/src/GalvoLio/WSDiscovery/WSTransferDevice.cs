@@ -4,6 +4,7 @@ namespace GalvoLio.WSDiscovery
     using System.Collections.Generic;
     using System.Text;
     using System.IO;
+    using System.Net;
     using System.Xml.Serialization;
     using System.Threading.Tasks;
     using WelreVik;
@@ -97,7 +98,7 @@ namespace GalvoLio.WSDiscovery
                     {
                         using (var result = await SoapPost(envelope, apiHelper_.StandardTimeout))
                         {
-                            if (result != null && (int)result.StatusCode == 200)
+                            if (result != null && result.StatusCode == HttpStatusCode.OK)
                             {
                                 var responseEnvelope = DeserializeResponseEnvelope(result);
 
