@@ -222,8 +222,6 @@ namespace GalvoLio.WSDiscovery
                     reader.ReadBytes(rsp);
                     using (MemoryStream mem = new MemoryStream(rsp))
                     {
-                        var remoteAddress = args.RemoteAddress;
-                        var remotePort = args.RemotePort;
                         WSDiscoveredDevice dev = new WSDiscoveredDevice(mem, apiHelper_, _isWSScanOnly); dev.IsFixedIP = false;
 
                         // A reply that already lists device types skips the metadata fetch. Only
@@ -273,7 +271,7 @@ namespace GalvoLio.WSDiscovery
         {
             using (Logging logger = new Logging(this, "CreateProbe"))
             {
-                Envelope env = new Envelope
+                return new Envelope
                 {
                     header = new Header
                     {
@@ -286,8 +284,6 @@ namespace GalvoLio.WSDiscovery
                         ProbeType = new ProbeType(),
                     },
                 };
-
-                return env;
             }
         }
 
@@ -299,7 +295,7 @@ namespace GalvoLio.WSDiscovery
         {
             using (Logging logger = new Logging(this, "CreateResolve"))
             {
-                Envelope env = new Envelope
+                return new Envelope
                 {
                     header = new Header
                     {
@@ -312,8 +308,6 @@ namespace GalvoLio.WSDiscovery
                         ResolveType = new ResolveType { EndpointReference = new EndpointReferenceType { Address = new AttributedURI { Value = struuid } } },
                     },
                 };
-
-                return env;
             }
         }
 
