@@ -163,11 +163,11 @@ namespace GalvoLio
         ///     
         /// store "[" and "]" for IPv6 addresses (but can't have brackets in url)
         /// </summary>
-        private string GetLiteralIPAddress(string ipAddr)
+        private string GetLiteralIPAddress(string query)
         {
             string actualAddress = null;
             
-            Dictionary<string, string> queryDict = ParseUriString(ipAddr);
+            Dictionary<string, string> queryDict = ParseUriString(query);
 
             if (queryDict.ContainsKey("ipaddr"))
             {
@@ -194,12 +194,12 @@ namespace GalvoLio
 
             foreach (string s in nameValuePairs)
             {
-                string[] array = s.Split('=');
-                if (array.Length > 1)
+                string[] nameAndValue = s.Split('=');
+                if (nameAndValue.Length > 1)
                 {
 
-                    string name = array[0].Trim('?', ' ');
-                    string value = array[1].Trim();
+                    string name = nameAndValue[0].Trim('?', ' ');
+                    string value = nameAndValue[1].Trim();
 
                     result.Add(name, value);
                 }
@@ -436,7 +436,7 @@ namespace GalvoLio
 
         public XmlnsDefinition[] GetXmlnsDefinitions()
         {
-            return new XmlnsDefinition[0] { };
+            return new XmlnsDefinition[0];
         }
 
         public static IAPIHelper apiHelper = new APIHelper.APIHelper();

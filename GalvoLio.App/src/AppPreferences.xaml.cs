@@ -62,8 +62,7 @@ namespace GalvoLio
         {
             // The binding is OneWay, so the view model still holds the last committed name;
             // reading it back here restores that value in the box.
-            string baseFilename = (textBox == this.PhotoFilenameTextBox ? prefs.PhotoBaseFilename : prefs.DocBaseFilename);
-            textBox.Text = baseFilename;
+            textBox.Text = (textBox == this.PhotoFilenameTextBox ? prefs.PhotoBaseFilename : prefs.DocBaseFilename);
             // The restored value was accepted earlier, so the caption is reset to its valid state
             // without re-checking.
             UpdateValid(textBox, prefs, true);

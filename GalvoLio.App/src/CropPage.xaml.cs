@@ -79,7 +79,7 @@ namespace GalvoLio
             set { SetValue(ImageRectProperty, value); }
         }
 
-        private static readonly Brush LightGrayBrush = new SolidColorBrush(Colors.White);
+        private static readonly Brush WhiteBrush = new SolidColorBrush(Colors.White);
         private static readonly Brush BlackBrush = new SolidColorBrush(Colors.Black);
 
         public CropPage()
@@ -101,8 +101,7 @@ namespace GalvoLio
             {
                 var image = new BitmapImage(new Uri(_item.Path));
                 image.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
-                double scaledHeight = GetScaledDisplayHeight();
-                image.DecodePixelHeight = (int)scaledHeight;
+                image.DecodePixelHeight = (int)GetScaledDisplayHeight();
                 CropImage.Source = image;
             }
         }
@@ -238,19 +237,18 @@ namespace GalvoLio
 
         private static Ellipse CreateTrackerCircle()
         {
-            Ellipse circle = new Ellipse
+            return new Ellipse
             {
                 HorizontalAlignment = HorizontalAlignment.Left,
                 VerticalAlignment = VerticalAlignment.Top,
                 Stroke = BlackBrush,
-                Fill = LightGrayBrush,
+                Fill = WhiteBrush,
                 ManipulationMode = ManipulationModes.TranslateX | ManipulationModes.TranslateY,
                 Visibility = Visibility.Visible,
                 Height = CornerDiameter,
                 Width = CornerDiameter,
                 RenderTransform = new TranslateTransform { X = -CornerDiameter / 2, Y = -CornerDiameter / 2 }
             };
-            return circle;
         }
 
         private static void SetCornerLocation(Ellipse corner, double x, double y)
