@@ -1,5 +1,5 @@
 // LEDM types that ScanAPI.cs, LEDMJobList.cs, ResourceNode.cs, Methods.cs, LEDMHelper, RESTScanner
-// and the DiscoveryServer fallback use, with only the members and values that the code names.
+// and the DiscoveryServer fallback use.
 namespace LEDM
 {
     using System.Xml.Serialization;
