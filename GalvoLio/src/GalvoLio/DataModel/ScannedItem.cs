@@ -254,10 +254,10 @@ namespace GalvoLio.DataModel
         {
             var file = await ApplicationData.Current.LocalFolder.GetFileAsync(_imageName);
             await ImageTools.CropToFile(file, point, size);
-            var file2 = await ApplicationData.Current.LocalFolder.CreateFileAsync(ImageTools.GetRandomImageFilename(), CreationCollisionOption.GenerateUniqueName);
+            var croppedFile = await ApplicationData.Current.LocalFolder.CreateFileAsync(ImageTools.GetRandomImageFilename(), CreationCollisionOption.GenerateUniqueName);
             //The crop does not actually write the file to the source file
-            await file.MoveAndReplaceAsync(file2);
-            SetImageFromFile(file2);
+            await file.MoveAndReplaceAsync(croppedFile);
+            SetImageFromFile(croppedFile);
             await UpdateWidthHeight();
         }
         /// <summary>
@@ -271,11 +271,11 @@ namespace GalvoLio.DataModel
         public async Task<ScannedItem> Duplicate()
         {
             var file = await ApplicationData.Current.LocalFolder.GetFileAsync(_imageName);
-            var file2 = await ApplicationData.Current.LocalFolder.CreateFileAsync(ImageTools.GetRandomImageFilename(), CreationCollisionOption.GenerateUniqueName);
-            await file.CopyAndReplaceAsync(file2);
+            var copyFile = await ApplicationData.Current.LocalFolder.CreateFileAsync(ImageTools.GetRandomImageFilename(), CreationCollisionOption.GenerateUniqueName);
+            await file.CopyAndReplaceAsync(copyFile);
             // A null guid makes the copy get a new GUID. Its Dpi and pixel sizes stay 0 until
             // UpdateWidthHeight runs on it.
-            return new ScannedItem(file2, DataType, RenderHeight, _rotation, null);
+            return new ScannedItem(copyFile, DataType, RenderHeight, _rotation, null);
         }
         /// <summary>
         /// Get a file which represents the image in its original size - doesn't respond to rotation setting

@@ -351,16 +351,14 @@ namespace GalvoLio.WSDiscovery
                                 {
                                     LEDMHelper helper = new LEDMHelper(address, "8080", apiHelper_);
                                 
-                                    var obj = await helper.PerformLEDM("GET", typeof(LEDM.IOConfigDyn1), null, null, 
+                                    var ioConfig = (LEDM.IOConfigDyn1)await helper.PerformLEDM("GET", typeof(LEDM.IOConfigDyn1), null, null, 
                                         "ledm:hpLedmIoConfigDyn", null, "/DevMgmt/IOConfigDyn.xml", apiHelper_.StandardTimeout);
                             
-                                    var dyn1 = (LEDM.IOConfigDyn1)obj;
-                            
-                                    if((dyn1 != null) && (dyn1.IOAdaptorConfig != null) && (dyn1.IOAdaptorConfig.Length > 0))
+                                    if((ioConfig != null) && (ioConfig.IOAdaptorConfig != null) && (ioConfig.IOAdaptorConfig.Length > 0))
                                     {
                                         try
                                         {
-                                            foreach(var a in dyn1.IOAdaptorConfig)
+                                            foreach(var a in ioConfig.IOAdaptorConfig)
                                             {
                                                 if((a.NetworkAdaptorConfig != null) && (a.NetworkAdaptorConfig.IPVersionConfig != null))
                                                 {
