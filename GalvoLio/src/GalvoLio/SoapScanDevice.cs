@@ -35,7 +35,7 @@ namespace GalvoLio
 
         public async Task<ScanStatus> Scan(StorageFile outFile, int pageCount)
         {
-            using (Logging Log = new Logging(this, "Scan"))
+            using (Logging log = new Logging(this, "Scan"))
             {
                 if (_cancelflag) return ScanStatus.Canceled;
                 // pageCount is 1-based, so on a duplex ADF run the even-numbered pages are the
@@ -108,7 +108,7 @@ namespace GalvoLio
         /// </summary>
         public async Task<ScanStatus> WaitForIdle(int timeout)
         {
-            using (Logging Log = new Logging(this, "WaitForIdle"))
+            using (Logging log = new Logging(this, "WaitForIdle"))
             {
                 var status = ScanStatus.ScanUnreachable;
                 // The timeout is both the overall deadline and the limit for each status request,
