@@ -21,14 +21,12 @@ namespace GalvoLio
         private const int NOT_USED = 0;
         private const int MILLI_INCH_WIDTH_OF_LETTER_PAGE = 8500;
         private const int MILLI_INCH_HEIGHT_OF_LETTER_PAGE = 11000;
-        private const int SECONDS_UNTIL_RETRIEVE_IMAGE_TIMES_OUT = 300;
         private const int MAX_CANCEL_RETRIES = 10;
         private const int CANCEL_RETRY_SLEEP_IN_MILLISECONDS = 1000;
         private const string NO_SOAP_FAULT = "No SOAP Fault";
         private const bool DONT_CANCEL = false;
         private const int MAX_POLL_FOR_IDLE_RETRIES = 15;
         private const int POLL_FOR_IDLE_SLEEP_IN_MILLISECONDS = 1000;
-        private const int SOAP_SERVER_BUSY = 100;
         private const int SOAP_OK = 0;
 
         private ScannerConfigurationType _scanConfig;
